@@ -176,7 +176,7 @@ public class CharacterIslandScript : MonoBehaviour
 		{
 		case EState.Inactive:
 		{
-			if (CharacterWorldScript.instance != null && CharacterWorldScript.instance.state == CharacterWorldScript.EState.GalaxyGO && 
+			if (CharacterWorldScript.instance != null && CharacterWorldScript.instance.state == CharacterWorldScript.EState.Normal && 
 				SaveDataScript.instance.IsWorldUnlocked(worldNumber))
 			{
 				SetState (EState.Normal);

@@ -114,7 +114,7 @@ public class LevelClusterScript:MonoBehaviour
 
 		if(CharacterWorldScript.instance != null)
 		{
-			if(CharacterWorldScript.instance.state == CharacterWorldScript.EState.Map)
+			if(CharacterWorldScript.instance.state == CharacterWorldScript.EState.Normal)
 			{
 				int numberToDisplay = SaveDataScript.instance.GetStarsForLevel(levelIndex + islandScript.firstLevel);
 

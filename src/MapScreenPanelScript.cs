@@ -54,7 +54,7 @@ public class MapScreenPanelScript : PanelScript
 	{
 		if(CharacterWorldScript.instance != null &&
 		   tipTime < tipDuration &&
-		   CharacterWorldScript.instance.state == CharacterWorldScript.EState.Idle) {
+		   CharacterWorldScript.instance.state == CharacterWorldScript.EState.Normal) {
 			// Show tip for next candidate
 			LevelClusterScript nextLevel = CharacterWorldScript.instance.GetNextLevel();
 			if(nextLevel != null) {
