@@ -103,10 +103,18 @@ public class CubeScript : MonoBehaviour
 		gridY = newCell.gridY;
 	}
 
-	public void ClearCell()
+	/// <summary>
+	/// Frees the cell; GetCell still answers the cell the cube stood on until ClearCell.
+	/// </summary>
+	public void LeaveCell()
 	{
 		if (cell != null && cell.cube == this)
 			cell.cube = null;
+	}
+
+	public void ClearCell()
+	{
+		LeaveCell();
 		cell = null;
 	}
 

@@ -449,7 +449,7 @@ public class GridScript : MonoBehaviour
 		pending.colour = cube.GetColourForSideWorldSpace(ECubeSide.PlusY);
 		pending.delay = delay;
 		cube.matched = true;
-		cube.ClearCell();
+		cube.LeaveCell();
 		pendingDestructions.Add(pending);
 	}
 
@@ -485,6 +485,7 @@ public class GridScript : MonoBehaviour
 		ThrowDebris(cube);
 
 		cubes.Remove(cube);
+		cube.ClearCell();
 		cube.matched = false;
 		ECubeType leaves = cube.createOnDestroy;
 		ECubeType goesOff = cube.type;

@@ -149,7 +149,7 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
+		AudioClip playing;
 		public bool loop;
 		public bool playOnAwake = true;
 		public float volume = 1f;
@@ -159,6 +159,12 @@ namespace UnityEngine
 		public float dopplerLevel = 1f;
 		[NonSerialized] float startedAt = -1f;
 
+		/// <summary>Changing the clip stops what plays.</summary>
+		public AudioClip clip
+		{
+			get { return playing; }
+			set { if (value != playing) { playing = value; startedAt = -1f; } }
+		}
 		public float time { get { return startedAt < 0f ? 0f : Time.unscaledTime - startedAt; } }
 		public bool isPlaying
 		{

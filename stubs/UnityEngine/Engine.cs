@@ -127,6 +127,8 @@ namespace UnityEngine
 			{
 				if (!go.activeInHierarchy) return;
 				if (c is MonoBehaviour && !c.destroyed) WakeOne((MonoBehaviour)c);
+				AudioSource audio = c as AudioSource;
+				if (audio != null && audio.playOnAwake && audio.enabled && audio.clip != null) audio.Play();
 			}
 		}
 

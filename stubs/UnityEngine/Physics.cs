@@ -77,6 +77,12 @@ namespace UnityEngine
 			else acceleration += force;
 		}
 
+		bool IsWithin(Transform t)
+		{
+			for (; t != null; t = t.parent) if (t == transform) return true;
+			return false;
+		}
+
 		internal void Step(float dt)
 		{
 			if (sleeping || isKinematic) return;
@@ -87,7 +93,7 @@ namespace UnityEngine
 			if (own == null || own.isTrigger || velocity.y > 0f) return;
 			foreach (Collider other in Physics.Solid())
 			{
-				if (other.transform.root == transform.root || !other.bounds.Intersects(own.bounds)) continue;
+				if (IsWithin(other.transform) || !other.bounds.Intersects(own.bounds)) continue;
 				transform.position += new Vector3(0f, other.bounds.max.y - own.bounds.min.y, 0f);
 				Collision hit = new Collision { collider = other, relativeVelocity = -velocity };
 				Sleep();
