@@ -277,7 +277,7 @@ namespace UnityEngine
 				BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly | (engineType ? BindingFlags.NonPublic : 0);
 				foreach (FieldInfo f in t.GetFields(flags))
 				{
-					if (f.IsNotSerialized || f.IsInitOnly) continue;
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly) continue;
 					f.SetValue(to, MapValue(f.GetValue(from), map));
 				}
 			}

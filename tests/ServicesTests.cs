@@ -1,0 +1,58 @@
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+public class ScoreControllerTests : EngineTest
+{
+	[Fact]
+	public void AchievementsWaitWhileSignedOutAndAreSentOnSignIn()
+	{
+		PlayerPrefs.SetInt("AutoSignInGooglePlay", 0);
+		Services();
+		Frames(1);
+		ScoreControllerScript score = ScoreControllerScript.instance;
+		Assert.False(score.authenticated);
+
+		score.SubmitAchievement(ScoreControllerScript.EAchievement.EIsland1Complete);
+		Assert.True(SaveDataScript.instance.IsAchievementQueued(ScoreControllerScript.EAchievement.EIsland1Complete));
+		Assert.False(PlayGameServices.IsUnlocked("YOUR_ACHIEVEMENT_ID_1"));
+
+		score.GooglePlaySignIn();
+		Assert.True(score.authenticated);
+		Assert.True(PlayGameServices.IsUnlocked("YOUR_ACHIEVEMENT_ID_1"));
+		Assert.False(SaveDataScript.instance.IsAchievementQueued(ScoreControllerScript.EAchievement.EIsland1Complete));
+	}
+
+	[Fact]
+	public void AFailedSignInAlertsOnlyWhenThePlayerAsked()
+	{
+		PlayGameServices.failSignIn = true;
+		Services();
+		AlertPanelScript alert = AlertPanel();
+		Frames(2);
+		Assert.Equal(PanelScript.EState.Closed, alert.GetState());
+
+		ScoreControllerScript.instance.GooglePlaySignIn();
+		Frames(60);
+		Assert.False(ScoreControllerScript.instance.authenticated);
+		Assert.Equal(PanelScript.EState.Open, alert.GetState());
+		Assert.Equal("Google Play", alert.titleText.text);
+	}
+}
+
+public class MapPlayerTests : EngineTest
+{
+	[Fact]
+	public void ThePlayerWalksToAPointAtItsSpeed()
+	{
+		MapPlayerScript player = Make<MapPlayerScript>("Player", p => p.speed = 4.0f);
+		player.SetPosition(new Vector3(0.0f, 0.0f, 0.0f));
+		player.MoveToPosition(new Vector3(4.0f, 0.0f, 0.0f));
+		Frames(31);
+		Assert.True(player.IsMoving());
+		Assert.InRange(player.transform.position.x, 1.9f, 2.1f);
+		Frames(40);
+		Assert.False(player.IsMoving());
+		Assert.Equal(new Vector3(4.0f, 0.0f, 0.0f), player.transform.position);
+	}
+}
