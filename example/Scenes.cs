@@ -424,7 +424,7 @@ public static class Scenes
 		return world;
 	}
 
-	static GridScript Grid(string name, Vector3 position, int width, int depth)
+	public static GridScript Grid(string name, Vector3 position, int width, int depth)
 	{
 		GameObject gridObject = Obj(name, null, position);
 		BoxCollider box = gridObject.AddComponent<BoxCollider>();

@@ -387,21 +387,12 @@ public class GridScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// No cube left on the grid, none waiting to drop and no special waiting to be left behind.
+	/// No cube left on the grid and none pending: none waiting to drop or to be destroyed, so the
+	/// score is whole and no special is still to be left behind.
 	/// </summary>
 	public bool gridComplete
 	{
-		get
-		{
-			if (pendingCubesToCreate > 0 || GetNumberOfCubesOnGrid() > 0)
-				return false;
-			foreach (PendingDestruction pending in pendingDestructions)
-			{
-				if (pending.cube.createOnDestroy != ECubeType.None)
-					return false;
-			}
-			return true;
-		}
+		get { return pendingCubesToCreate == 0 && pendingDestructions.Count == 0 && GetNumberOfCubesOnGrid() == 0; }
 	}
 
 	public void DebugSetScore(int newScore)
@@ -596,17 +587,21 @@ public class GridScript : MonoBehaviour
 		while (pendingCubesToCreate > 0)
 		{
 			List<CellScript> free = new List<CellScript>();
-			foreach (CellScript cell in allCells)
+			foreach (CellScript candidate in allCells)
 			{
-				if (cell.behaviour != ECellBehaviour.Invalid && cell.cube == null && !IsAwaitingSpecial(cell))
-					free.Add(cell);
+				if (candidate.behaviour != ECellBehaviour.Invalid && candidate.cube == null && !IsAwaitingSpecial(candidate))
+					free.Add(candidate);
 			}
 			if (free.Count == 0)
 				return;
-			CubeScript cube = CreateCube(ECubeType.Normal, free[Random.Range(0, free.Count)], true);
+			CellScript cell = free[Random.Range(0, free.Count)];
+			CubeScript cube = CreateCube(ECubeType.Normal, cell, true);
 			if (cube == null)
 				return;
 			pendingCubesToCreate--;
+			// A drop is the latest input on its cell, as a roll is.
+			cell.moveIndex = WorldScript.instance.moveIndex;
+			WorldScript.instance.moveIndex++;
 			ColourDroppedCube(cube);
 		}
 	}
