@@ -96,7 +96,8 @@ public class Game
 			Engine.output.WriteLine("nothing to press: no " + target);
 			return;
 		}
-		method.Invoke(found, null);
+		try { method.Invoke(found, null); }
+		catch (TargetInvocationException e) { Engine.LogException(e.InnerException, target); }
 	}
 
 	static IEnumerable<MonoBehaviour> AllScripts()

@@ -8,7 +8,10 @@ using UnityEngine.SceneManagement;
 
 public static class Scenes
 {
-	public const int levelCount = 3;
+	/// <summary>Three level designs; the build repeats them up to level 21, the first of world 2, so that
+	/// world 2 and the ending can be reached.</summary>
+	public const int levelCount = 21;
+	static readonly Action[] designs = { Level1, Level2, Level3 };
 
 	/// <summary>The build order: SaveDataScript.numberOfCommonScenes is 3, and level n is index n + 2.</summary>
 	public static void Register()
@@ -16,9 +19,8 @@ public static class Scenes
 		SceneManager.AddToBuild("SplashScene", Splash);
 		SceneManager.AddToBuild("CommonScene", Common);
 		SceneManager.AddToBuild("CharacterScene", Map);
-		SceneManager.AddToBuild("Level1", Level1);
-		SceneManager.AddToBuild("Level2", Level2);
-		SceneManager.AddToBuild("Level3", Level3);
+		for (int level = 1; level <= levelCount; level++)
+			SceneManager.AddToBuild("Level" + level, designs[(level - 1) % designs.Length]);
 	}
 
 	#region Placeholder art
@@ -343,8 +345,8 @@ public static class Scenes
 		prefabs.gameObject.SetActive(false);
 		GameObject map = Obj("Map");
 		CharacterWorldScript world = map.AddComponent<CharacterWorldScript>();
-		Island(map.transform, 1, 1, Vector3.zero, levelCount);
-		Island(map.transform, 2, 21, new Vector3(0.0f, 0.0f, 21.5f), 1);
+		Island(map.transform, 1, 1, Vector3.zero, 20);
+		Island(map.transform, 2, 21, new Vector3(0.0f, 0.0f, 21.5f), levelCount - 20);
 
 		OneShotEffectScript awaken = Effect<OneShotEffectScript>("Awaken Effect", prefabs, 1.0f);
 		awaken.destroyOnFinish = true;
@@ -374,7 +376,7 @@ public static class Scenes
 		Obj("Ground", islandObject.transform, new Vector3(0.0f, -0.5f, 0.0f)).AddComponent<BoxCollider>().size = new Vector3(20.0f, 1.0f, 20.0f);
 
 		// Three cubes a level, one row of three per level from the bottom up.
-		island.character = Obj("Character " + worldNumber, islandObject.transform, new Vector3(0.0f, 0.0f, 6.0f));
+		island.character = Obj("Character " + worldNumber, islandObject.transform, new Vector3(0.0f, 0.0f, 7.0f));
 		Animated(island.character, new AnimatorController()
 			.AddState("idle", 2.0f, true).AddState("unlockworld", 1.5f, true).AddTransition("idle", "unlockworld", "Unlock"));
 		for (int level = 0; level < levels; level++)
@@ -392,7 +394,8 @@ public static class Scenes
 
 		for (int level = 0; level < levels; level++)
 		{
-			GameObject clusterObject = Obj("Level " + (firstLevel + level), islandObject.transform, new Vector3(level * 3.0f - 3.0f, 0.0f, 0.0f));
+			// Rows of four from the front of the island back toward its character.
+			GameObject clusterObject = Obj("Level " + (firstLevel + level), islandObject.transform, new Vector3((level % 4) * 2.0f - 3.0f, 0.0f, (level / 4) * 2.5f - 8.0f));
 			clusterObject.AddComponent<Rigidbody>();
 			BoxCollider box = clusterObject.AddComponent<BoxCollider>();
 			box.center = new Vector3(0.0f, 0.25f, 0.0f);

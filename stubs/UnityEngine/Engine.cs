@@ -166,7 +166,7 @@ namespace UnityEngine
 				object result = m.Invoke(mb, args);
 				if (result is IEnumerator) StartCoroutine(mb, (IEnumerator)result);
 			}
-			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+			catch (TargetInvocationException e) { LogException(e.InnerException, mb.GetType().Name + "." + name); }
 			return true;
 		}
 
@@ -177,9 +177,18 @@ namespace UnityEngine
 			return co;
 		}
 
+		/// <summary>As Unity does, an exception in a script is logged and the frame goes on.</summary>
+		public static void LogException(Exception e, string where)
+		{
+			Print("[exception] " + e.GetType().Name + " in " + where + ": " + e.Message);
+		}
+
 		static bool Advance(Coroutine co)
 		{
-			if (!co.routine.MoveNext()) return false;
+			bool more;
+			try { more = co.routine.MoveNext(); }
+			catch (Exception e) { LogException(e, co.owner.GetType().Name + " coroutine"); return false; }
+			if (!more) return false;
 			WaitForSeconds w = co.routine.Current as WaitForSeconds;
 			co.wait = w != null ? w.seconds : 0f;
 			return true;
