@@ -266,6 +266,7 @@ namespace UnityEngine
 		public void SetBool(string parameter, bool value) { parameters[parameter] = value ? 1 : 0; }
 		public void SetInteger(string parameter, int value) { parameters[parameter] = value; }
 		public int GetInteger(string parameter) { int v; return parameters.TryGetValue(parameter, out v) ? v : 0; }
+		public bool GetBool(string parameter) { return GetInteger(parameter) != 0; }
 		public void SetTrigger(string parameter) { triggers.Add(parameter); }
 
 		internal void Step(float dt)
