@@ -116,18 +116,16 @@ namespace UnityEngine.SceneManagement
 		internal int handle;
 		public string name { get; internal set; }
 		public int buildIndex { get; internal set; }
-		public bool isLoaded { get { return handle > 0 && SceneManager.IsLoaded(handle); } }
 	}
 
 	public class AsyncOperation
 	{
-		public bool isDone { get; internal set; }
 	}
 
 	public static class SceneManager
 	{
 		class Entry { public string name; public Action build; }
-		class Pending { public int index; public LoadSceneMode mode; public AsyncOperation op; }
+		class Pending { public int index; public LoadSceneMode mode; }
 
 		internal const int dontDestroyOnLoadHandle = -1;
 		static readonly List<Entry> build = new List<Entry>();
@@ -149,9 +147,8 @@ namespace UnityEngine.SceneManagement
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
 		{
 			if (sceneBuildIndex < 0 || sceneBuildIndex >= build.Count) throw new ArgumentException("Scene " + sceneBuildIndex + " is not in the build");
-			Pending p = new Pending { index = sceneBuildIndex, mode = mode, op = new AsyncOperation() };
-			pending.Add(p);
-			return p.op;
+			pending.Add(new Pending { index = sceneBuildIndex, mode = mode });
+			return new AsyncOperation();
 		}
 
 		public static bool UnloadScene(string sceneName) { return UnloadScene(IndexOf(sceneName)); }
@@ -191,13 +188,11 @@ namespace UnityEngine.SceneManagement
 				building = scene.handle;
 				try { Engine.Build(build[p.index].build); }
 				finally { building = 0; }
-				p.op.isDone = true;
 				Engine.Print("[scene] loaded " + scene.name);
 			}
 		}
 
 		internal static int SceneForNewObject() { return building != 0 ? building : (loaded.Count > 0 ? loaded[0].handle : 0); }
-		internal static bool IsLoaded(int handle) { return loaded.Exists(s => s.handle == handle); }
 		internal static Scene ByHandle(int handle)
 		{
 			foreach (Scene s in loaded) if (s.handle == handle) return s;

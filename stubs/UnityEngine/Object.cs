@@ -235,7 +235,6 @@ namespace UnityEngine
 				if (was != gameObject.activeInHierarchy) Engine.ActiveChanged(gameObject, !was);
 			}
 		}
-		public void SetParent(Transform newParent) { parent = newParent; }
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
@@ -268,6 +267,5 @@ namespace UnityEngine
 			return new Vector3(q.x / localScale.x, q.y / localScale.y, q.z / localScale.z);
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 	}
 }

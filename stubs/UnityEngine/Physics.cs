@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		public Collider collider;
 		public Vector3 relativeVelocity;
-		public GameObject gameObject { get { return collider.gameObject; } }
 	}
 
 	public class Collision2D
@@ -63,7 +62,6 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public bool useGravity = true;
-		public bool isKinematic;
 		[NonSerialized] bool sleeping;
 		[NonSerialized] Vector3 acceleration;
 
@@ -85,7 +83,7 @@ namespace UnityEngine
 
 		internal void Step(float dt)
 		{
-			if (sleeping || isKinematic) return;
+			if (sleeping) return;
 			velocity += ((useGravity ? Physics.gravity : Vector3.zero) + acceleration) * dt;
 			acceleration = Vector3.zero;
 			transform.position += velocity * dt;
@@ -139,7 +137,7 @@ namespace UnityEngine
 				float d;
 				if (c.Raycast(ray, out d) && d <= maxDistance && (!any || d < hitInfo.distance))
 				{
-					hitInfo = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
+					hitInfo = new RaycastHit { collider = c, distance = d };
 					any = true;
 				}
 			}
