@@ -20,10 +20,24 @@ public class GameFlowTests : LevelTest
 			game.Run(line);
 	}
 
-	void ToMap()
+	void ToMap(bool debug = false, string prefs = null)
 	{
-		Start();
+		Start(debug, prefs);
 		Run("frames 240", "press GameControllerScript.StartGame", "frames 460");
+	}
+
+	/// <summary>From the map, level 1 opened by a tap and started.</summary>
+	void OpenLevel1()
+	{
+		Tap(Cluster(1).transform.position);
+		Run("press GameControllerScript.StartGame", "frames 60");
+	}
+
+	void PauseInLevel1(bool debug = false)
+	{
+		ToMap(debug);
+		OpenLevel1();
+		Run("press IngamePanelScript.OnPausePress", "frames 60");
 	}
 
 	void Tap(Vector3 world)
@@ -41,11 +55,10 @@ public class GameFlowTests : LevelTest
 		return null;
 	}
 
-	void PlayLevel1()
+	void PlayLevel1(string prefs = null)
 	{
-		ToMap();
-		Tap(Cluster(1).transform.position);
-		Run("press GameControllerScript.StartGame", "frames 60");
+		ToMap(false, prefs);
+		OpenLevel1();
 		Swipe(Grid(), 3, 0, ESide.Left);
 		Run("frames 300");
 	}
@@ -123,10 +136,7 @@ public class GameFlowTests : LevelTest
 	[Fact]
 	public void ThePauseButtonOpensTheOptionsWhoseButtonsAnswer()
 	{
-		Start(true);
-		Run("frames 240", "press GameControllerScript.StartGame", "frames 460");
-		Tap(Cluster(1).transform.position);
-		Run("press GameControllerScript.StartGame", "frames 60", "press IngamePanelScript.OnPausePress", "frames 60");
+		PauseInLevel1(true);
 		Assert.Equal(OptionsPanelScript.EState.Open, Controller.optionsPanelScript.GetState());
 		Assert.Equal(0.0f, Time.timeScale);
 		Assert.True(Controller.optionsPanelScript.wipeSaveButton.gameObject.activeSelf);
@@ -175,9 +185,7 @@ public class GameFlowTests : LevelTest
 	[Fact]
 	public void TheOptionsMapButtonGoesBackToTheMap()
 	{
-		ToMap();
-		Tap(Cluster(1).transform.position);
-		Run("press GameControllerScript.StartGame", "frames 60", "press IngamePanelScript.OnPausePress", "frames 60");
+		PauseInLevel1();
 		Run("press OptionsPanelScript.OnMapButton", "frames 200");
 		Assert.True(WorldScript.instance == null);
 		Assert.Equal(EGameState.Map, Controller.GetState());
@@ -204,10 +212,7 @@ public class GameFlowTests : LevelTest
 	[Fact]
 	public void EveryLevelCompleteUnlocksWorld2AndThenPlaysTheOutro()
 	{
-		Start(true);
-		Run("frames 240", "press GameControllerScript.StartGame", "frames 460");
-		Tap(Cluster(1).transform.position);
-		Run("press GameControllerScript.StartGame", "frames 60", "press IngamePanelScript.OnPausePress", "frames 60");
+		PauseInLevel1(true);
 		Run("press OptionsPanelScript.OnAllLevelsComplete", "press OptionsPanelScript.OnMapButton", "frames 800");
 		Assert.True(SaveDataScript.instance.IsWorldUnlocked(2));
 		Assert.Equal(CharacterWorldScript.EState.Normal, CharacterWorldScript.instance.state);
@@ -237,13 +242,7 @@ public class GameFlowTests : LevelTest
 		string prefs = Path.Combine(Path.GetTempPath(), "progress-" + System.Guid.NewGuid() + ".prefs");
 		try
 		{
-			Start(false, prefs);
-			Run("frames 240", "press GameControllerScript.StartGame", "frames 460");
-			Tap(Cluster(1).transform.position);
-			Run("press GameControllerScript.StartGame", "frames 60");
-			Swipe(Grid(), 3, 0, ESide.Left);
-			Run("frames 300");
-
+			PlayLevel1(prefs);
 			Start(false, prefs);
 			Run("frames 400");
 			Assert.Equal(3, SaveDataScript.instance.GetStarsForLevel(1));
