@@ -104,7 +104,7 @@ public class GridScript : MonoBehaviour
 			if (cube == null)
 				continue;
 			// numberOfColourSides faces, in random order, take the colours in turn; the rest are White.
-			List<ECubeSide> sides = Shuffled(new List<ECubeSide>() { ECubeSide.PlusX, ECubeSide.MinusX, ECubeSide.PlusY, ECubeSide.MinusY, ECubeSide.PlusZ, ECubeSide.MinusZ });
+			List<ECubeSide> sides = ShuffledSides();
 			for (int i = 0; i < sides.Count; i++)
 				cube.SetSideColour(sides[i], i < cell.numberOfColourSides ? colours[i % colours.Count] : EColour.White);
 		}
@@ -159,6 +159,11 @@ public class GridScript : MonoBehaviour
 	static List<EColour> ShuffledPlayableColours()
 	{
 		return Shuffled(new List<EColour>() { EColour.Red, EColour.Green, EColour.Pink, EColour.Blue, EColour.Yellow, EColour.Orange });
+	}
+
+	static List<ECubeSide> ShuffledSides()
+	{
+		return Shuffled(new List<ECubeSide>() { ECubeSide.PlusX, ECubeSide.MinusX, ECubeSide.PlusY, ECubeSide.MinusY, ECubeSide.PlusZ, ECubeSide.MinusZ });
 	}
 
 	static List<T> Shuffled<T>(List<T> list)
@@ -246,11 +251,11 @@ public class GridScript : MonoBehaviour
 	/// <summary>
 	/// Rolls the cube one cell toward side when that cell exists, is valid and is free.
 	/// </summary>
-	public bool TryRoll(CubeScript cube, ESide side)
+	void TryRoll(CubeScript cube, ESide side)
 	{
 		CellScript target = cube.GetCell().GetCellInDirection(side);
 		if (target == null || target.behaviour == ECellBehaviour.Invalid || target.cube != null)
-			return false;
+			return;
 
 		if (target.grid != this)
 		{
@@ -263,7 +268,6 @@ public class GridScript : MonoBehaviour
 		WorldScript.instance.canSelectCube = false;
 		target.moveIndex = WorldScript.instance.moveIndex;
 		WorldScript.instance.moveIndex++;
-		return true;
 	}
 
 	#endregion
@@ -624,7 +628,7 @@ public class GridScript : MonoBehaviour
 		WorldScript world = WorldScript.instance;
 		int numberOfColours = world.singleColour ? 1 : (world.twoColour ? 2 : (world.threeColour ? 3 : 6));
 		List<EColour> colours = ShuffledPlayableColours();
-		List<ECubeSide> sides = Shuffled(new List<ECubeSide>() { ECubeSide.PlusX, ECubeSide.MinusX, ECubeSide.PlusY, ECubeSide.MinusY, ECubeSide.PlusZ, ECubeSide.MinusZ });
+		List<ECubeSide> sides = ShuffledSides();
 		for (int i = 0; i < sides.Count; i++)
 			cube.SetSideColour(sides[i], colours[i % numberOfColours]);
 	}
