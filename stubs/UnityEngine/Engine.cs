@@ -41,7 +41,6 @@ namespace UnityEngine
 			PlayerPrefs.Load(null);
 			Input.Clear();
 			Time.Clear();
-			Physics.Clear();
 			Debug.isDebugBuild = false;
 			Screen.width = 720;
 			Screen.height = 1280;

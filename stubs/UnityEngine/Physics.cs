@@ -157,7 +157,5 @@ namespace UnityEngine
 						trigger.gameObject.SendMessage("OnTriggerStay", other);
 			}
 		}
-
-		internal static void Clear() { gravity = new Vector3(0f, -9.81f, 0f); }
 	}
 }
