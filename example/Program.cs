@@ -203,6 +203,8 @@ public static class Program
 			if (!game.Run(line))
 				break;
 		}
+		// As Unity does when the application quits.
+		PlayerPrefs.Save();
 		return 0;
 	}
 }
