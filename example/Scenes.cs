@@ -68,11 +68,11 @@ public static class Scenes
 		return textures;
 	}
 
-	static T Effect<T>(string name, Transform parent, float duration) where T : Component
+	static OneShotEffectScript Effect(string name, Transform parent, float duration)
 	{
 		GameObject go = Obj(name, parent);
 		go.AddComponent<ParticleSystem>().duration = duration;
-		return go.AddComponent<T>();
+		return go.AddComponent<OneShotEffectScript>();
 	}
 
 	static FadePanelScript Fade(Transform parent)
@@ -288,7 +288,7 @@ public static class Scenes
 		debris.AddComponent<CubeDebrisScript>().gravity = new Vector3(0.0f, -20.0f, 0.0f);
 		Shape(Obj("Piece", debris.transform), 6, "Debris").transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
 		controller.cubeDebrisPool = Pool("Cube Debris Pool", debris, 64);
-		controller.explosionPool = Pool("Explosion Pool", Effect<OneShotEffectScript>("Explosion", prefabs, 0.5f).gameObject, 8);
+		controller.explosionPool = Pool("Explosion Pool", Effect("Explosion", prefabs, 0.5f).gameObject, 8);
 		controller.backgroundSprite = background;
 		controller.backgroundTextures = Sprites("background", 8);
 		controller.grassTexturesForWorld = Textures("grass", 2);
@@ -296,7 +296,7 @@ public static class Scenes
 		controller.paintTextures = Textures("paint splat", 3);
 		controller.cellSurfaceMaterial = new Material("Cell Surface");
 		controller.cellDecalMaterial = new Material("Cell Decal");
-		OneShotEffectScript skid = Effect<OneShotEffectScript>("Snow Skid", prefabs, 0.3f);
+		OneShotEffectScript skid = Effect("Snow Skid", prefabs, 0.3f);
 		skid.destroyOnFinish = true;
 		controller.snowSkidEffect = skid.gameObject;
 	}
@@ -348,7 +348,7 @@ public static class Scenes
 		Island(map.transform, 1, 1, Vector3.zero, 20);
 		Island(map.transform, 2, 21, new Vector3(0.0f, 0.0f, 21.5f), levelCount - 20);
 
-		OneShotEffectScript awaken = Effect<OneShotEffectScript>("Awaken Effect", prefabs, 1.0f);
+		OneShotEffectScript awaken = Effect("Awaken Effect", prefabs, 1.0f);
 		awaken.destroyOnFinish = true;
 		world.awakenEffectPrefab = awaken.gameObject;
 
@@ -446,7 +446,7 @@ public static class Scenes
 				cell.decal.SetActive(false);
 				cell.editorCube = Obj("Editor Cube", cellObject.transform);
 				Shape(cell.editorCube, 1, "Editor Cube");
-				cell.specialExplosion = Effect<OneShotEffectScript>("Special Explosion", cellObject.transform, 0.5f).gameObject;
+				cell.specialExplosion = Effect("Special Explosion", cellObject.transform, 0.5f).gameObject;
 				cell.specialExplosion.SetActive(false);
 				GameObject scoreObject = Obj("Score Text", cellObject.transform, new Vector3(0.0f, 1.5f, 0.0f));
 				cell.score = scoreObject.AddComponent<ScoreTextScript>();
@@ -461,7 +461,7 @@ public static class Scenes
 	/// <summary>A cube of one colour on all faces on the cell.</summary>
 	static CellScript Cube(GridScript grid, int x, int z, ECellPrimaryColour colour)
 	{
-		CellScript cell = grid.transform.GetChild(x * Depth(grid) + z).GetComponent<CellScript>();
+		CellScript cell = CellAt(grid, x, z);
 		cell.type = ECellType.Cube;
 		cell.multiColoured = false;
 		cell.primaryColour = colour;

@@ -156,17 +156,16 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static bool Send(MonoBehaviour mb, string name, params object[] args)
+		internal static void Send(MonoBehaviour mb, string name, params object[] args)
 		{
 			MethodInfo m = Find(mb.GetType(), name, args.Length);
-			if (m == null) return false;
+			if (m == null) return;
 			try
 			{
 				object result = m.Invoke(mb, args);
 				if (result is IEnumerator) StartCoroutine(mb, (IEnumerator)result);
 			}
 			catch (TargetInvocationException e) { LogException(e.InnerException, mb.GetType().Name + "." + name); }
-			return true;
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
