@@ -163,9 +163,12 @@ public class GameFlowTests : LevelTest
 		Run("press OptionsPanelScript.OnGooglePlayButton");
 		Assert.True(ScoreControllerScript.instance.authenticated);
 
-		Run("press OptionsPanelScript.OnRestart", "frames 120");
-		Assert.Equal(EGameState.Title, Controller.GetState());
+		Run("press OptionsPanelScript.OnOptionsButton", "frames 60");
+		Assert.Equal(EGameState.Normal, Controller.GetState());
 		Assert.Equal(1.0f, Time.timeScale);
+
+		Run("press IngamePanelScript.OnPausePress", "frames 60", "press OptionsPanelScript.OnRestart", "frames 120");
+		Assert.Equal(EGameState.Title, Controller.GetState());
 	}
 
 	[Fact]
