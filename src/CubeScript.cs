@@ -133,11 +133,7 @@ public class CubeScript : MonoBehaviour
 		Vector3 edgePoint, direction;
 		oldGrid.GetSideVectors(side, out edgePoint, out direction);
 
-		ClearCell();
-		SetCell(target);
-		if (target.grid != oldGrid)
-			SetGrid(target.grid);
-
+		MoveToCell(target);
 		moveSide = side;
 		startPosition = transform.position;
 		startRotation = transform.rotation;
@@ -151,12 +147,20 @@ public class CubeScript : MonoBehaviour
 		rolling = true;
 	}
 
-	void SlideTo(CellScript target)
+	/// <summary>
+	/// Takes the target cell at once, and its grid when that is another.
+	/// </summary>
+	void MoveToCell(CellScript target)
 	{
 		ClearCell();
 		SetCell(target);
 		if (target.grid != grid)
 			SetGrid(target.grid);
+	}
+
+	void SlideTo(CellScript target)
+	{
+		MoveToCell(target);
 		startPosition = transform.position;
 		endPosition = RestPosition(target);
 		moveTimer = 0.0f;
@@ -255,7 +259,7 @@ public class CubeScript : MonoBehaviour
 		return cell != null && !IsMoving() && !matched;
 	}
 
-	public static Vector3 GetSideVector(ECubeSide side)
+	static Vector3 GetSideVector(ECubeSide side)
 	{
 		switch (side)
 		{

@@ -480,12 +480,9 @@ public class GridScript : MonoBehaviour
 		ThrowDebris(cube);
 
 		cubes.Remove(cube);
-		cube.ClearCell();
-		cube.matched = false;
 		ECubeType leaves = cube.createOnDestroy;
 		ECubeType goesOff = cube.type;
-		cube.createOnDestroy = ECubeType.None;
-		cube.fromPool.ReleaseObject(cube.gameObject);
+		ReleaseCube(cube);
 
 		if (leaves != ECubeType.None && cell.cube == null)
 		{
@@ -499,6 +496,14 @@ public class GridScript : MonoBehaviour
 
 		if (goesOff != ECubeType.Normal && goesOff != ECubeType.None)
 			GoOff(goesOff, cell, pending.colour);
+	}
+
+	static void ReleaseCube(CubeScript cube)
+	{
+		cube.ClearCell();
+		cube.matched = false;
+		cube.createOnDestroy = ECubeType.None;
+		cube.fromPool.ReleaseObject(cube.gameObject);
 	}
 
 	void ThrowDebris(CubeScript cube)
@@ -642,19 +647,10 @@ public class GridScript : MonoBehaviour
 	/// </summary>
 	public void DestroyGrid()
 	{
-		foreach (PendingDestruction pending in pendingDestructions)
-		{
-			if (!cubes.Contains(pending.cube))
-				cubes.Add(pending.cube);
-		}
+		// Cubes waiting to be destroyed are still in cubes.
 		pendingDestructions.Clear();
 		foreach (CubeScript cube in cubes)
-		{
-			cube.ClearCell();
-			cube.matched = false;
-			cube.createOnDestroy = ECubeType.None;
-			cube.fromPool.ReleaseObject(cube.gameObject);
-		}
+			ReleaseCube(cube);
 		cubes.Clear();
 		pendingCubesToCreate = 0;
 		selectedCube = null;
