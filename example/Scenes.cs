@@ -127,8 +127,9 @@ public static class Scenes
 
 	static void Common()
 	{
-		Obj("Save Data").AddComponent<SaveDataScript>();
+		// SaveDataScript.Awake reads ScoreControllerScript.instance when it wipes the save.
 		Obj("Score Controller").AddComponent<ScoreControllerScript>();
+		Obj("Save Data").AddComponent<SaveDataScript>();
 		Obj("Flurry Controller").AddComponent<FlurryControllerScript>();
 
 		GameObject sfxObject = Obj("SFX Controller");

@@ -57,20 +57,20 @@ public class OptionsPanelScript : MonoBehaviour
 		UpdateState ();
 
 		if(Debug.isDebugBuild) {
-			if(wipeSaveButton.gameObject.activeSelf) {
+			if(wipeSaveButton.gameObject.activeInHierarchy) {
 				UILabel wipeSaveText = wipeSaveButton.GetComponentInChildren<UILabel>();
 				// Green marks a debug flag that is set in PlayerPrefs.
 				Color col = PlayerPrefs.GetInt("WipeSave") == 1 ? Color.green : Color.white;
 				wipeSaveButton.defaultColor = col;
 				wipeSaveText.color = col;
 			}
-			if(unlockWorldsButton.gameObject.activeSelf) {
+			if(unlockWorldsButton.gameObject.activeInHierarchy) {
 				UILabel unlockWorldsText = unlockWorldsButton.GetComponentInChildren<UILabel>();
 				Color col = PlayerPrefs.GetInt("AllWorldsComplete") == 1 ? Color.green : Color.white;
 				unlockWorldsButton.defaultColor = col;
 				unlockWorldsText.color = col;
 			}
-			if(allLevelsCompleteButton.gameObject.activeSelf) {
+			if(allLevelsCompleteButton.gameObject.activeInHierarchy) {
 				UILabel allLevelsText = allLevelsCompleteButton.GetComponentInChildren<UILabel>();
 				Color col = PlayerPrefs.GetInt("AllLevelsComplete") == 1 ? Color.green : Color.white;
 				allLevelsCompleteButton.defaultColor = col;
@@ -345,7 +345,7 @@ public class OptionsPanelScript : MonoBehaviour
 
 		// If the app link opened, the game pauses within this second. Otherwise the web page opens
 		// instead.
-		yield return new WaitForSeconds (1.0f);
+		yield return new WaitForSecondsRealtime (1.0f);
 
 		if(hasAppPaused) {
 			hasAppPaused = false;

@@ -53,8 +53,8 @@ public abstract class EngineTest : IDisposable
 			SceneManager.AddToBuild("Scene " + i, () => { });
 		Engine.Build(() =>
 		{
-			new GameObject("Save Data").AddComponent<SaveDataScript>();
 			new GameObject("Score Controller").AddComponent<ScoreControllerScript>();
+			new GameObject("Save Data").AddComponent<SaveDataScript>();
 			new GameObject("Flurry Controller").AddComponent<FlurryControllerScript>();
 			GameObject sfxObject = new GameObject("SFX Controller");
 			sfxObject.AddComponent<AudioSource>();

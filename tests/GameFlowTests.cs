@@ -14,10 +14,19 @@ public class GameFlowTests : LevelTest
 		game = new Game(prefs, debug);
 	}
 
+	/// <summary>Each line as typed; a script exception printed on the way fails the test.</summary>
 	void Run(params string[] lines)
 	{
 		foreach (string line in lines)
+		{
 			game.Run(line);
+			Assert.DoesNotContain("[exception]", output.ToString());
+		}
+	}
+
+	static string NewPrefsFile()
+	{
+		return Path.Combine(Path.GetTempPath(), "progress-" + System.Guid.NewGuid() + ".prefs");
 	}
 
 	void ToMap(bool debug = false, string prefs = null)
@@ -55,9 +64,9 @@ public class GameFlowTests : LevelTest
 		return null;
 	}
 
-	void PlayLevel1(string prefs = null)
+	void PlayLevel1(string prefs = null, bool debug = false)
 	{
-		ToMap(false, prefs);
+		ToMap(debug, prefs);
 		OpenLevel1();
 		Swipe(Grid(), 3, 0, ESide.Left);
 		Run("frames 300");
@@ -172,6 +181,17 @@ public class GameFlowTests : LevelTest
 	}
 
 	[Fact]
+	public void TwitterOpensTheAppLinkThenTheWebAddressAndAnswersAgainWhilePaused()
+	{
+		PauseInLevel1();
+		Run("press OptionsPanelScript.OnTwitterButton", "frames 61", "press OptionsPanelScript.OnTwitterButton");
+		string printed = output.ToString();
+		int web = printed.IndexOf("[url] https://www.twitter.com/");
+		Assert.InRange(printed.IndexOf("[url] twitter:///"), 0, web);
+		Assert.True(printed.LastIndexOf("[url] twitter:///") > web);
+	}
+
+	[Fact]
 	public void DeleteProgressAsksFirstThenStartsAgain()
 	{
 		PlayLevel1();
@@ -242,7 +262,7 @@ public class GameFlowTests : LevelTest
 	[Fact]
 	public void ProgressIsThereOnTheNextStartWithTheSamePrefs()
 	{
-		string prefs = Path.Combine(Path.GetTempPath(), "progress-" + System.Guid.NewGuid() + ".prefs");
+		string prefs = NewPrefsFile();
 		try
 		{
 			PlayLevel1(prefs);
@@ -251,6 +271,48 @@ public class GameFlowTests : LevelTest
 			Assert.Equal(3, SaveDataScript.instance.GetStarsForLevel(1));
 			Assert.Equal(EGameState.Map, Controller.GetState());
 			Assert.False(CharacterWorldScript.instance == null);
+		}
+		finally
+		{
+			File.Delete(prefs);
+		}
+	}
+
+	[Fact]
+	public void AStartAfterAWipeFromTheDebugOptionsHasNoProgressLeft()
+	{
+		string prefs = NewPrefsFile();
+		try
+		{
+			PlayLevel1(prefs, true);
+			Run("press LevelEndPanelScript.OnRestart", "frames 120", "press GameControllerScript.StartGame", "frames 60",
+				"press IngamePanelScript.OnPausePress", "frames 60", "press OptionsPanelScript.OnWipeSave");
+			// As the example does when it stops; the next start is a new process, with no instance left over.
+			PlayerPrefs.Save();
+			typeof(ScoreControllerScript).GetProperty("instance").SetValue(null, null);
+			Start(false, prefs);
+			Run("frames 400");
+			Assert.Equal(0, SaveDataScript.instance.GetStarsForLevel(1));
+			Assert.Equal(0, PlayerPrefs.GetInt("WipeSave"));
+			Assert.Equal(PanelScript.EState.Open, Controller.titlescreenPanelScript.GetState());
+		}
+		finally
+		{
+			File.Delete(prefs);
+		}
+	}
+
+	[Fact]
+	public void AnEmptyPrefsFileStartsANewSave()
+	{
+		string prefs = NewPrefsFile();
+		File.WriteAllText(prefs, "");
+		try
+		{
+			Start(false, prefs);
+			Run("frames 240");
+			Assert.Equal(PanelScript.EState.Open, Controller.titlescreenPanelScript.GetState());
+			Assert.Equal(CharacterWorldScript.EState.GameIntro, CharacterWorldScript.instance.state);
 		}
 		finally
 		{

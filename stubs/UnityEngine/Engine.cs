@@ -187,7 +187,7 @@ namespace UnityEngine
 			try { more = co.routine.MoveNext(); }
 			catch (Exception e) { LogException(e, co.owner.GetType().Name + " coroutine"); return false; }
 			if (!more) return false;
-			WaitForSeconds w = co.routine.Current as WaitForSeconds;
+			WaitForSecondsRealtime w = co.routine.Current as WaitForSecondsRealtime;
 			co.wait = w != null ? w.seconds : 0f;
 			return true;
 		}
@@ -333,7 +333,7 @@ namespace UnityEngine
 			foreach (Coroutine co in coroutines.ToArray())
 			{
 				if (!co.owner.isActiveAndEnabled || !coroutines.Contains(co)) continue;
-				co.wait -= Time.deltaTime;
+				co.wait -= Time.unscaledDeltaTime;
 				if (co.wait <= 0f && !Advance(co)) coroutines.Remove(co);
 			}
 			Each(scripts, "LateUpdate");

@@ -90,7 +90,9 @@ namespace UnityEngine
 		public static void Load(string file)
 		{
 			path = file;
-			store = file != null && File.Exists(file) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(file)) : new Store();
+			string text = file != null && File.Exists(file) ? File.ReadAllText(file) : "";
+			// An empty file is a new save.
+			store = text.Trim() != "" ? JsonSerializer.Deserialize<Store>(text) : new Store();
 		}
 		public static void Save() { if (path != null) File.WriteAllText(path, JsonSerializer.Serialize(store)); }
 

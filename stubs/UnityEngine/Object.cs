@@ -199,10 +199,11 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 	}
 
-	public sealed class WaitForSeconds
+	/// <summary>Counts real time, so it runs out while Time.timeScale is 0.</summary>
+	public sealed class WaitForSecondsRealtime
 	{
 		internal float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+		public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
 	}
 
 	public class Transform : Component, IEnumerable
