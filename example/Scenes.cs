@@ -8,9 +8,9 @@ using UnityEngine.SceneManagement;
 
 public static class Scenes
 {
-	/// <summary>Three level designs; the build repeats them up to level 21, the first of world 2, so that
-	/// world 2 and the ending can be reached.</summary>
-	public const int levelCount = 21;
+	/// <summary>Three level designs; the build repeats them over the 40 levels of the two islands, 20 an
+	/// island as CharacterIslandScript counts them, so that world 2 and the ending can be reached.</summary>
+	public const int levelCount = 40;
 	static readonly Action[] designs = { Level1, Level2, Level3 };
 
 	/// <summary>The build order: SaveDataScript.numberOfCommonScenes is 3, and level n is index n + 2.</summary>
@@ -523,7 +523,8 @@ public static class Scenes
 	}
 
 	/// <summary>Level 3: two grids 1.41 apart in height, joined through remote cells, and a Time goal,
-	/// with ice, paint and an invalid cell.</summary>
+	/// with ice, paint and an invalid cell; the upper green slides over the ice onto the paint, then
+	/// rolls left into line with the two lower greens.</summary>
 	static void Level3()
 	{
 		WorldScript world = World(EGameRequirement.Time);
@@ -532,10 +533,9 @@ public static class Scenes
 		GridScript lower = Grid("Grid Lower", new Vector3(-5.0f, -1.41f, 1.0f), 4, 4);
 		CellAt(upper, 1, 0).behaviour = ECellBehaviour.Ice;
 		CellAt(upper, 2, 0).behaviour = ECellBehaviour.Ice;
-		CellAt(upper, 3, 3).behaviour = ECellBehaviour.RedPaint;
+		CellAt(upper, 0, 0).behaviour = ECellBehaviour.RedPaint;
 		CellAt(upper, 0, 3).behaviour = ECellBehaviour.Invalid;
 		Cube(upper, 3, 0, ECellPrimaryColour.Green);
-		Cube(upper, 3, 2, ECellPrimaryColour.Green);
 		Cube(lower, 3, 1, ECellPrimaryColour.Green);
 		Cube(lower, 3, 2, ECellPrimaryColour.Green);
 	}

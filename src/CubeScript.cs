@@ -148,14 +148,19 @@ public class CubeScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Takes the target cell at once, and its grid when that is another.
+	/// Takes the target cell at once, and its grid, and a place in that grid's cubes, when that is
+	/// another.
 	/// </summary>
 	void MoveToCell(CellScript target)
 	{
 		ClearCell();
 		SetCell(target);
 		if (target.grid != grid)
+		{
+			grid.cubes.Remove(this);
+			target.grid.cubes.Add(this);
 			SetGrid(target.grid);
+		}
 	}
 
 	void SlideTo(CellScript target)
@@ -165,8 +170,8 @@ public class CubeScript : MonoBehaviour
 		endPosition = RestPosition(target);
 		moveTimer = 0.0f;
 		sliding = true;
-		if (GameControllerScript.instance != null && GameControllerScript.instance.snowSkidEffect != null)
-			GameObject.Instantiate(GameControllerScript.instance.snowSkidEffect, transform.position, transform.rotation);
+		GameObject skid = GameObject.Instantiate(GameControllerScript.instance.snowSkidEffect, transform.position, transform.rotation);
+		skid.GetComponent<OneShotEffectScript>().Play();
 	}
 
 	void Update()

@@ -296,15 +296,15 @@ public class GameControllerScript : MonoBehaviour {
 	/// Resets in place without reloading; a missing WorldScript or CameraScript throws.
 	/// </summary>
 	public void ResetLevel() {
+		//Reset the world first, as a load does, so the starting cubes take move indices from its new count
+		WorldScript world = FindObjectOfType<WorldScript>();
+		world.Reset();
+
 		//Reset all grids
 		GridScript[] allGrids = FindObjectsOfType<GridScript>();
 		foreach (GridScript grid in allGrids) {
 			grid.Reset();
 		}
-
-		//Reset the world
-		WorldScript world = FindObjectOfType<WorldScript>();
-		world.Reset();
 
 		//Reset the camera
 		CameraScript cameraScript = FindObjectOfType<CameraScript>();

@@ -18,6 +18,8 @@ public class GridScript : MonoBehaviour
 	public List<GridScript> 			connectedGrids					= new List<GridScript>();
 	[HideInInspector]
 	public int 							pendingCubesToCreate;
+	[HideInInspector]
+	public List<CubeScript> 			cubes							= new List<CubeScript>();
 
 	public bool 						hasInitialised					{ get; private set; }
 	public int 							numberOfMoves					{ get; private set; }
@@ -37,7 +39,6 @@ public class GridScript : MonoBehaviour
 	private CellScript[] 				allCells						= new CellScript[0];
 	private int 						minX, minY, maxX, maxY;
 	private List<GridScript> 			allConnectedGrids				= new List<GridScript>();
-	private List<CubeScript> 			cubes							= new List<CubeScript>();
 	private List<PendingDestruction> 	pendingDestructions				= new List<PendingDestruction>();
 	private List<GameObject> 			explosions						= new List<GameObject>();
 	private CubeScript 					selectedCube;
@@ -87,11 +88,13 @@ public class GridScript : MonoBehaviour
 			if (cell.type == ECellType.Empty || cell.behaviour == ECellBehaviour.Invalid)
 				continue;
 
-			// The colours this cell may use: a fixed primary colour first, then random others.
+			// The colours this cell may use: a fixed primary colour first, then random others. A
+			// special is its primary colour alone, on every face, as one made in play is.
+			bool special = cell.type != ECellType.Cube;
 			List<EColour> colours = new List<EColour>();
 			if (cell.primaryColour != ECellPrimaryColour.Default)
 				colours.Add((EColour)(cell.primaryColour - 1));
-			int numberOfColours = cell.multiColoured ? cell.numberOfColours : 1;
+			int numberOfColours = cell.multiColoured && !special ? cell.numberOfColours : 1;
 			foreach (EColour colour in ShuffledPlayableColours())
 			{
 				if (colours.Count >= numberOfColours)
@@ -103,10 +106,13 @@ public class GridScript : MonoBehaviour
 			CubeScript cube = CreateCube(CellTypeToCubeType(cell.type), cell, false);
 			if (cube == null)
 				continue;
+			// A starting cube is the latest input on its cell, as a drop is.
+			cell.moveIndex = WorldScript.instance.moveIndex;
+			WorldScript.instance.moveIndex++;
 			// numberOfColourSides faces, in random order, take the colours in turn; the rest are White.
 			List<ECubeSide> sides = ShuffledSides();
 			for (int i = 0; i < sides.Count; i++)
-				cube.SetSideColour(sides[i], i < cell.numberOfColourSides ? colours[i % colours.Count] : EColour.White);
+				cube.SetSideColour(sides[i], special || i < cell.numberOfColourSides ? colours[i % colours.Count] : EColour.White);
 		}
 	}
 
@@ -257,11 +263,6 @@ public class GridScript : MonoBehaviour
 		if (target == null || target.behaviour == ECellBehaviour.Invalid || target.cube != null)
 			return;
 
-		if (target.grid != this)
-		{
-			cubes.Remove(cube);
-			target.grid.cubes.Add(cube);
-		}
 		cube.RollTo(target, side);
 		SFXControllerScript.instance.PlaySound(ESound.Cube);
 		numberOfMoves++;

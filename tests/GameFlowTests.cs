@@ -223,7 +223,7 @@ public class GameFlowTests : LevelTest
 		Run("press MapScreenPanelScript.OnLeaderboardButton", "press MapScreenPanelScript.OnAchievementButton", "press MapScreenPanelScript.OnShareButton");
 		Assert.Contains("[play games] leaderboard", output.ToString());
 		Assert.Contains("[play games] achievements", output.ToString());
-		Assert.Contains("[play games] share \"I scored an IQube rating of 0/63", output.ToString());
+		Assert.Contains("[play games] share \"I scored an IQube rating of 0/120", output.ToString());
 
 		Run("press MapScreenPanelScript.OnIQubePress", "frames 30");
 		Assert.Equal(UIBarSliderScript.EState.Onscreen, Controller.mapPanelScript.gameEndPanel.GetState());
@@ -245,6 +245,18 @@ public class GameFlowTests : LevelTest
 		Assert.Equal(21, WorldScript.instance.levelNumber);
 		Run("press GameControllerScript.StartGame", "frames 60", "press IngamePanelScript.OnPausePress", "frames 60");
 		Run("press OptionsPanelScript.OnMapButton", "frames 900");
+		Assert.True(SaveDataScript.instance.IsWorldUnlocked(3));
+		Assert.True(CharacterWorldScript.instance.outroCutscene.activeSelf);
+		Assert.Equal(UIBarSliderScript.EState.Onscreen, Controller.mapPanelScript.gameEndPanel.GetState());
+	}
+
+	[Fact]
+	public void WinningLevel40AfterTheOthersPlaysTheOutroAndOpensTheGameEndBar()
+	{
+		Level(40, 39);
+		SaveDataScript.instance.SetWorldUnlocked(2, true);
+		Swipe(Grid(), 3, 0, ESide.Left);
+		Run("frames 300", "press LevelEndPanelScript.OnNextLevelButton", "frames 1200");
 		Assert.True(SaveDataScript.instance.IsWorldUnlocked(3));
 		Assert.True(CharacterWorldScript.instance.outroCutscene.activeSelf);
 		Assert.Equal(UIBarSliderScript.EState.Onscreen, Controller.mapPanelScript.gameEndPanel.GetState());

@@ -3,17 +3,18 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Opens a level of the example's build the way the game does (a save that has seen the intro and
-/// starts on that level), and plays it through the command loop.
+/// Opens a level of the example's build the way the game does (a save that has seen the intro, won
+/// levels 1 to levelsWon and starts on that level), and plays it through the command loop.
 /// </summary>
 public abstract class LevelTest : EngineTest
 {
 	protected Game game;
 
-	protected WorldScript Level(int number)
+	protected WorldScript Level(int number, int levelsWon = 1)
 	{
 		game = new Game(null, false);
-		PlayerPrefs.SetInt("StarsForLevel1", 1);
+		for (int level = 1; level <= levelsWon; level++)
+			PlayerPrefs.SetInt("StarsForLevel" + level, 1);
 		PlayerPrefs.SetInt("StartupLevel", number);
 		SceneManager.LoadScene("CommonScene");
 		for (int i = 0; i < 600 && !(GameControllerScript.instance != null && GameControllerScript.instance.titlescreenPanelScript.GetState() == PanelScript.EState.Open); i++)

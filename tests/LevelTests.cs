@@ -33,6 +33,38 @@ public class LevelTests : LevelTest
 	}
 
 	[Fact]
+	public void AStartingLineIsMatchedScoredAndRefilled()
+	{
+		Level(1);
+		Arrange(Grid(), "RRR.", "....", "....", "B...");
+		Frames(60);
+		Assert.Equal(30, WorldScript.instance.totalScore);
+		Assert.Equal(2, Grid().GetNumberOfCubesInConnectedGrids());
+		Assert.DoesNotContain("[exception]", output.ToString());
+	}
+
+	[Fact]
+	public void AStartingSpecialIsItsPrimaryColourOnEveryFace()
+	{
+		Level(1);
+		// The other settings as the inspector has them: six colours on six sides.
+		CellScript fixedColour = Grid().GetCell(1, 2), randomColour = Grid().GetCell(2, 2);
+		fixedColour.type = ECellType.StripeSpecial;
+		fixedColour.primaryColour = ECellPrimaryColour.Blue;
+		randomColour.type = ECellType.BombSpecial;
+		GameControllerScript.instance.ResetLevel();
+		Settle();
+		CubeScript stripe = CubeAt(Grid(), 1, 2), bomb = CubeAt(Grid(), 2, 2);
+		EColour bombColour = bomb.GetSideColour(ECubeSide.PlusX);
+		Assert.NotEqual(EColour.White, bombColour);
+		for (ECubeSide side = ECubeSide.PlusX; side <= ECubeSide.MinusZ; side++)
+		{
+			Assert.Equal(EColour.Blue, stripe.GetSideColour(side));
+			Assert.Equal(bombColour, bomb.GetSideColour(side));
+		}
+	}
+
+	[Fact]
 	public void TheCountDropsAtOnceWhenACubeIsMatched()
 	{
 		Level(1);
@@ -124,23 +156,36 @@ public class LevelTests : LevelTest
 	}
 
 	[Fact]
-	public void IceSlidesACubeOnAndPaintColoursTheFaceThatLands()
+	public void IceSlidesACubeOnWithASkidAndPaintColoursTheFaceThatLands()
 	{
 		Level(3);
 		GridScript upper = Grid(0);
 		CubeScript sliding = CubeAt(upper, 3, 0);
 		Swipe(upper, 3, 0, ESide.Left);
 		Assert.Same(sliding, CubeAt(upper, 0, 0));
-
-		CubeScript painted = CubeAt(upper, 3, 2);
-		Swipe(upper, 3, 2, ESide.Front);
-		Assert.Same(painted, CubeAt(upper, 3, 3));
-		Assert.Equal(EColour.Red, painted.GetColourForSideWorldSpace(ECubeSide.MinusY));
-		Assert.Equal(EColour.Green, painted.GetColourForSideWorldSpace(ECubeSide.PlusY));
+		Assert.Equal(EColour.Red, sliding.GetColourForSideWorldSpace(ECubeSide.MinusY));
+		Assert.Equal(EColour.Green, sliding.GetColourForSideWorldSpace(ECubeSide.PlusY));
+		Assert.Contains(Object.FindObjectsOfType<OneShotEffectScript>(), effect => effect.name == "Snow Skid(Clone)");
+		Frames(30);
+		Assert.DoesNotContain(Object.FindObjectsOfType<OneShotEffectScript>(), effect => effect.name == "Snow Skid(Clone)");
 	}
 
 	[Fact]
-	public void ARollThroughARemoteCellMatchesOnTheLowerGrid()
+	public void ACubeThatSlidesOntoAnotherGridIsInThatGridsCubesAlone()
+	{
+		Level(3);
+		GridScript upper = Grid(0), lower = Grid(1);
+		upper.GetCell(0, 0).behaviour = ECellBehaviour.Ice;
+		Arrange(lower, "....", "....", "....");
+		CubeScript cube = CubeAt(upper, 3, 0);
+		Swipe(upper, 3, 0, ESide.Left);
+		Assert.Same(cube, CubeAt(lower, 3, 0));
+		Assert.Contains(cube, lower.cubes);
+		Assert.DoesNotContain(cube, upper.cubes);
+	}
+
+	[Fact]
+	public void ATimedLevelIsWonByRollsOverTheIceAndThroughARemoteCell()
 	{
 		Level(3);
 		GridScript upper = Grid(0), lower = Grid(1);
@@ -148,19 +193,10 @@ public class LevelTests : LevelTest
 		CubeScript cube = CubeAt(upper, 0, 0);
 		Swipe(upper, 0, 0, ESide.Left);
 		Assert.Same(lower, cube.grid);
-		Assert.Equal(30, WorldScript.instance.totalScore);
-	}
-
-	[Fact]
-	public void ClearingEveryCubeCompletesTheLevel()
-	{
-		Level(1);
-		Swipe(Grid(), 3, 0, ESide.Left);
 		Frames(120);
-		Assert.True(WorldScript.instance.IsLevelComplete());
 		Assert.True(WorldScript.instance.LevelSuccess());
 		Assert.Equal(EGameState.LevelEnd, GameControllerScript.instance.GetState());
-		Assert.Equal(3, SaveDataScript.instance.GetStarsForLevel(1));
+		Assert.Equal(3, SaveDataScript.instance.GetStarsForLevel(3));
 	}
 
 	[Fact]
