@@ -13,8 +13,8 @@ public class CubeScript : MonoBehaviour
 	public float 						dropHeight						= 6.0f;
 	public float 						dropAcceleration				= 40.0f;
 
+	[HideInInspector]
 	public ECubeType 					createOnDestroy					= ECubeType.None;
-
 	[HideInInspector]
 	public ECubeType 					type							= ECubeType.Normal;
 	[HideInInspector]
@@ -55,14 +55,11 @@ public class CubeScript : MonoBehaviour
 	public void SetGrid(GridScript newGrid)
 	{
 		grid = newGrid;
-		if (CameraScript.instance != null)
+		foreach (Material material in GetComponent<Renderer>().materials)
 		{
-			foreach (Material material in GetComponent<Renderer>().materials)
-			{
-				material.SetColor("_GradientTop", CameraScript.instance.cubeGradientTop);
-				material.SetColor("_GradientBottom", CameraScript.instance.cubeGradientBottom);
-				material.SetFloat("_GradientFactor", CameraScript.instance.cubeGradientFactor);
-			}
+			material.SetColor("_GradientTop", CameraScript.instance.cubeGradientTop);
+			material.SetColor("_GradientBottom", CameraScript.instance.cubeGradientBottom);
+			material.SetFloat("_GradientFactor", CameraScript.instance.cubeGradientFactor);
 		}
 	}
 
@@ -243,12 +240,24 @@ public class CubeScript : MonoBehaviour
 	{
 		switch (behaviour)
 		{
-			case ECellBehaviour.YellowPaint: colour = EColour.Yellow; return true;
-			case ECellBehaviour.RedPaint: colour = EColour.Red; return true;
-			case ECellBehaviour.GreenPaint: colour = EColour.Green; return true;
-			case ECellBehaviour.PinkPaint: colour = EColour.Pink; return true;
-			case ECellBehaviour.BluePaint: colour = EColour.Blue; return true;
-			case ECellBehaviour.OrangePaint: colour = EColour.Orange; return true;
+			case ECellBehaviour.YellowPaint:
+				colour = EColour.Yellow;
+				return true;
+			case ECellBehaviour.RedPaint:
+				colour = EColour.Red;
+				return true;
+			case ECellBehaviour.GreenPaint:
+				colour = EColour.Green;
+				return true;
+			case ECellBehaviour.PinkPaint:
+				colour = EColour.Pink;
+				return true;
+			case ECellBehaviour.BluePaint:
+				colour = EColour.Blue;
+				return true;
+			case ECellBehaviour.OrangePaint:
+				colour = EColour.Orange;
+				return true;
 		}
 		colour = EColour.White;
 		return false;

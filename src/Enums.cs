@@ -1,6 +1,4 @@
-/// <summary>
-/// The game's shared enums. Several index arrays, so their order matters.
-/// </summary>
+// The game's shared enums. Several index arrays, so their order matters.
 
 /// <summary>
 /// A cell's four neighbours: slots 0/2 and 1/3 are the two axes. Left/Right step gridX, Front/Back

@@ -76,7 +76,7 @@ public class GridScript : MonoBehaviour
 			minY = Mathf.Min(minY, cell.gridY);
 			maxY = Mathf.Max(maxY, cell.gridY);
 		}
-		cells = new CellScript[Mathf.Max(maxX - minX + 1, 0), Mathf.Max(maxY - minY + 1, 0)];
+		cells = new CellScript[maxX - minX + 1, maxY - minY + 1];
 		foreach (CellScript cell in allCells)
 			cells[cell.gridX - minX, cell.gridY - minY] = cell;
 	}
@@ -198,7 +198,7 @@ public class GridScript : MonoBehaviour
 	void UpdateInput()
 	{
 		WorldScript world = WorldScript.instance;
-		if (world == null || world.state != WorldScript.EState.Normal || GameControllerScript.instance.IsPaused() || !world.canSelectCube || Camera.main == null)
+		if (world.state != WorldScript.EState.Normal || GameControllerScript.instance.IsPaused() || !world.canSelectCube)
 		{
 			selectedCube = null;
 			return;
@@ -277,7 +277,7 @@ public class GridScript : MonoBehaviour
 
 	public CellScript GetCell(int x, int y)
 	{
-		if (cells == null || x < minX || x > maxX || y < minY || y > maxY)
+		if (x < minX || x > maxX || y < minY || y > maxY)
 			return null;
 		return cells[x - minX, y - minY];
 	}
@@ -437,7 +437,7 @@ public class GridScript : MonoBehaviour
 	/// </summary>
 	public void MatchCube(CubeScript cube, float delay)
 	{
-		if (cube == null || cube.matched)
+		if (cube.matched)
 			return;
 		PendingDestruction pending = new PendingDestruction();
 		pending.cube = cube;
@@ -523,11 +523,8 @@ public class GridScript : MonoBehaviour
 			debrisObject.transform.position = cube.transform.position;
 			debrisObject.transform.rotation = cube.transform.rotation;
 			Rigidbody body = debrisObject.GetComponent<Rigidbody>();
-			if (body != null)
-			{
-				body.WakeUp();
-				body.velocity = (gridUp + new Vector3(Random.Range(-1.0f, 1.0f), 0.0f, Random.Range(-1.0f, 1.0f))) * debrisSpeed;
-			}
+			body.WakeUp();
+			body.velocity = (gridUp + new Vector3(Random.Range(-1.0f, 1.0f), 0.0f, Random.Range(-1.0f, 1.0f))) * debrisSpeed;
 		}
 	}
 

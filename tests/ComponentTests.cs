@@ -54,7 +54,7 @@ public class ComponentTests : EngineTest
 		for (int i = 0; i < 90; i++)
 		{
 			Frames(1);
-			Assert.InRange(Mathf.Abs(a.transform.localScale.x - b.transform.localScale.x), 0.0f, 0.1f);
+			Assert.InRange(System.Math.Abs(a.transform.localScale.x - b.transform.localScale.x), 0.0f, 0.1f);
 			float now = a.transform.localScale.x;
 			rose |= now > last + 0.001f && i > 0;
 			fell |= now < last - 0.001f;
@@ -102,13 +102,16 @@ public class ComponentTests : EngineTest
 	[Fact]
 	public void RandomPositionKeepsTheOffsetWithinItsRange()
 	{
+		bool anyMoved = false;
 		for (int i = 0; i < 20; i++)
 		{
 			RandomPositionScript moved = Make<RandomPositionScript>("Moved", r => { r.randomOffsetRange = new Vector2(1, 2); r.transform.position = new Vector3(10, 10, 0); });
 			Frames(1);
 			Assert.InRange(moved.transform.position.x, 9.0f, 11.0f);
 			Assert.InRange(moved.transform.position.y, 8.0f, 12.0f);
+			anyMoved |= moved.transform.position != new Vector3(10, 10, 0);
 		}
+		Assert.True(anyMoved);
 	}
 
 	[Fact]
@@ -205,11 +208,12 @@ public class ComponentTests : EngineTest
 	public void TheRandomAnimatorIntegerIsSetAfterItsTime()
 	{
 		RandomIntAnimationScript random = new RandomIntAnimationScript { setAfterTime = 0.5f, startRange = 2, randomRange = 1 };
-		Animator animator = Make<Animator>("Animated", a => a.controller = new AnimatorController().AddState("Idle", 1.0f, true, random));
+		Animator animator = Make<Animator>("Animated", a => a.controller = new AnimatorController()
+			.AddState("Idle", 1.0f, true, random).AddState("Two", 1.0f, true).AddTransition("Idle", "Two", "Random", 2));
 		Frames(20);
-		Assert.Equal(0, animator.GetInteger("Random"));
+		Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
 		Frames(15);
-		Assert.Equal(2, animator.GetInteger("Random"));
+		Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Two"));
 	}
 
 	[Fact]
@@ -217,12 +221,18 @@ public class ComponentTests : EngineTest
 	{
 		Services();
 		MainCamera();
-		DogCharacterScript dog = Make<DogCharacterScript>("Dog", d => { d.gameObject.AddComponent<Animator>(); d.gameObject.AddComponent<Renderer>(); d.transform.position = new Vector3(0, 0, 5); });
+		DogCharacterScript dog = Make<DogCharacterScript>("Dog", d =>
+		{
+			d.gameObject.AddComponent<Animator>().controller = new AnimatorController().AddState("Hidden", 1.0f, true).AddState("Seen", 1.0f, true)
+				.AddTransition("Hidden", "Seen", "IsVisible").AddTransition("Seen", "Hidden", "IsVisible", 0);
+			d.gameObject.AddComponent<Renderer>();
+			d.transform.position = new Vector3(0, 0, 5);
+		});
 		Frames(1);
-		Assert.True(dog.GetComponent<Animator>().GetBool("IsVisible"));
+		Assert.True(dog.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Seen"));
 		dog.transform.position = new Vector3(50, 0, 5);
 		Frames(1);
-		Assert.False(dog.GetComponent<Animator>().GetBool("IsVisible"));
+		Assert.True(dog.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Hidden"));
 		dog.gameObject.SendMessage("Bark");
 		Assert.Contains("[sound] bark", output.ToString());
 	}
@@ -285,7 +295,9 @@ public class ComponentTests : EngineTest
 	[Fact]
 	public void DebrisShrinksAndGoesBackToItsPool()
 	{
+		// Made inactive, as the common scene keeps its prefabs, so only the clone wakes, whole.
 		GameObject prefab = new GameObject("Debris");
+		prefab.SetActive(false);
 		prefab.AddComponent<Rigidbody>();
 		prefab.AddComponent<CubeDebrisScript>().lifeTimeVariance = 0.0f;
 		Child("Piece", prefab.transform, Vector3.zero);

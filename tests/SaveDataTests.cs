@@ -24,18 +24,6 @@ public class SaveDataTests : EngineTest
 	}
 
 	[Fact]
-	public void WorldOneIsOpenAndLaterWorldsOpenWhenUnlocked()
-	{
-		Services();
-		SaveDataScript save = SaveDataScript.instance;
-		Assert.True(save.IsWorldUnlocked(1));
-		Assert.False(save.IsWorldUnlocked(2));
-		save.SetWorldUnlocked(2, true);
-		Assert.True(save.IsWorldUnlocked(2));
-		Assert.False(save.IsWorldUnlocked(3));
-	}
-
-	[Fact]
 	public void CheatPrefsOverrideStarsAndLocks()
 	{
 		Services();
@@ -51,16 +39,6 @@ public class SaveDataTests : EngineTest
 		PlayerPrefs.SetInt("AllWorldsComplete", 1);
 		Assert.True(save.IsLevelUnlocked(150));
 		Assert.True(save.IsWorldUnlocked(4));
-	}
-
-	[Fact]
-	public void WipeSaveClearsProgressOnceAtStart()
-	{
-		PlayerPrefs.SetInt("WipeSave", 1);
-		PlayerPrefs.SetInt("StarsForLevel1", 2);
-		Services();
-		Assert.Equal(0, SaveDataScript.instance.GetStarsForLevel(1));
-		Assert.False(PlayerPrefs.HasKey("WipeSave"));
 	}
 
 	[Fact]

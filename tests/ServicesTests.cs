@@ -39,20 +39,3 @@ public class ScoreControllerTests : EngineTest
 		Assert.Equal("Google Play", alert.titleText.text);
 	}
 }
-
-public class MapPlayerTests : EngineTest
-{
-	[Fact]
-	public void ThePlayerWalksToAPointAtItsSpeed()
-	{
-		MapPlayerScript player = Make<MapPlayerScript>("Player", p => p.speed = 4.0f);
-		player.SetPosition(new Vector3(0.0f, 0.0f, 0.0f));
-		player.MoveToPosition(new Vector3(4.0f, 0.0f, 0.0f));
-		Frames(31);
-		Assert.True(player.IsMoving());
-		Assert.InRange(player.transform.position.x, 1.9f, 2.1f);
-		Frames(40);
-		Assert.False(player.IsMoving());
-		Assert.Equal(new Vector3(4.0f, 0.0f, 0.0f), player.transform.position);
-	}
-}

@@ -60,7 +60,7 @@ public class UIButton : MonoBehaviour
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
+	public enum Method { Linear, EaseInOut }
 	public Method method = Method.Linear;
 	public bool ignoreTimeScale = true;
 	public float duration = 1f;
@@ -84,9 +84,7 @@ public abstract class UITweener : MonoBehaviour
 		elapsed += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
 		float t = duration > 0f ? Mathf.Clamp01(elapsed / duration) : 1f;
 		float f = t;
-		if (method == Method.EaseIn) f = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - t));
-		else if (method == Method.EaseOut) f = Mathf.Sin(0.5f * Mathf.PI * t);
-		else if (method == Method.EaseInOut) f = t - Mathf.Sin(t * 2f * Mathf.PI) / (2f * Mathf.PI);
+		if (method == Method.EaseInOut) f = t - Mathf.Sin(t * 2f * Mathf.PI) / (2f * Mathf.PI);
 		OnUpdate(f);
 		if (t >= 1f)
 		{
@@ -100,21 +98,19 @@ public class TweenPosition : UITweener
 {
 	public Vector3 from;
 	public Vector3 to;
-	public bool worldSpace;
 
 	protected override void OnUpdate(float factor)
 	{
-		Vector3 p = from + (to - from) * factor;
-		if (worldSpace) transform.position = p; else transform.localPosition = p;
+		transform.localPosition = from + (to - from) * factor;
 	}
 
-	/// <summary>Moves go from where it is to pos over duration seconds, reusing its tween if it has one.</summary>
+	/// <summary>Moves go from where it is to pos over duration seconds, reusing its tween if it has one; the
+	/// game passes local positions (worldSpace false).</summary>
 	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace)
 	{
 		TweenPosition tween = go.GetComponent<TweenPosition>();
 		if (tween == null) tween = go.AddComponent<TweenPosition>();
-		tween.worldSpace = worldSpace;
-		tween.from = worldSpace ? go.transform.position : go.transform.localPosition;
+		tween.from = go.transform.localPosition;
 		tween.to = pos;
 		tween.Restart(duration);
 		return tween;

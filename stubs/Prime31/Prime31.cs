@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Prime31
 {
-	public enum GPGSnapshotConflictPolicy { Manual, LongestPlaytime, LastKnownGood, MostRecentlyModified }
+	public enum GPGSnapshotConflictPolicy { LastKnownGood }
 
 	public class GPGSnapshotMetadata
 	{

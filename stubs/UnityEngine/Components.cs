@@ -9,7 +9,6 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
@@ -265,8 +264,6 @@ namespace UnityEngine
 		public void CrossFade(string state, float transitionDuration) { Enter(state); }
 		public void SetBool(string parameter, bool value) { parameters[parameter] = value ? 1 : 0; }
 		public void SetInteger(string parameter, int value) { parameters[parameter] = value; }
-		public int GetInteger(string parameter) { int v; return parameters.TryGetValue(parameter, out v) ? v : 0; }
-		public bool GetBool(string parameter) { return GetInteger(parameter) != 0; }
 		public void SetTrigger(string parameter) { triggers.Add(parameter); }
 
 		internal void Step(float dt)

@@ -79,7 +79,6 @@ namespace UnityEngine
 		class Store
 		{
 			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 		}
 		static Store store = new Store();
@@ -98,14 +97,10 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue = 0) { int v; return store.ints.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { Remove(key); store.ints[key] = value; }
-		public static float GetFloat(string key, float defaultValue = 0f) { float v; return store.floats.TryGetValue(key, out v) ? v : defaultValue; }
-		public static void SetFloat(string key, float value) { Remove(key); store.floats[key] = value; }
 		public static string GetString(string key, string defaultValue = "") { string v; return store.strings.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void SetString(string key, string value) { Remove(key); store.strings[key] = value; }
-		public static bool HasKey(string key) { return store.ints.ContainsKey(key) || store.floats.ContainsKey(key) || store.strings.ContainsKey(key); }
-		public static void DeleteKey(string key) { Remove(key); }
 		public static void DeleteAll() { store = new Store(); }
-		static void Remove(string key) { store.ints.Remove(key); store.floats.Remove(key); store.strings.Remove(key); }
+		static void Remove(string key) { store.ints.Remove(key); store.strings.Remove(key); }
 	}
 }
 

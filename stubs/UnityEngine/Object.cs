@@ -65,7 +65,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public Transform transform { get; private set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] types)
 		{
 			this.name = name;
@@ -161,9 +160,7 @@ namespace UnityEngine
 		public override string name { get { return owner.name; } set { owner.name = value; } }
 		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
@@ -237,7 +234,6 @@ namespace UnityEngine
 			}
 		}
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 

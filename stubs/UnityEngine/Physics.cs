@@ -6,12 +6,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Acceleration }
 
 	public class Collision
 	{
-		public Collider collider;
-		public Vector3 relativeVelocity;
 	}
 
 	public class Collision2D
@@ -68,11 +66,10 @@ namespace UnityEngine
 		public bool IsSleeping() { return sleeping; }
 		public void WakeUp() { sleeping = false; }
 		public void Sleep() { sleeping = true; velocity = Vector3.zero; }
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			sleeping = false;
-			if (mode == ForceMode.Impulse || mode == ForceMode.VelocityChange) velocity += force;
-			else acceleration += force;
+			acceleration += force;
 		}
 
 		bool IsWithin(Transform t)
@@ -93,9 +90,8 @@ namespace UnityEngine
 			{
 				if (IsWithin(other.transform) || !other.bounds.Intersects(own.bounds)) continue;
 				transform.position += new Vector3(0f, other.bounds.max.y - own.bounds.min.y, 0f);
-				Collision hit = new Collision { collider = other, relativeVelocity = -velocity };
 				Sleep();
-				gameObject.SendMessage("OnCollisionEnter", hit);
+				gameObject.SendMessage("OnCollisionEnter", new Collision());
 				return;
 			}
 		}
