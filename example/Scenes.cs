@@ -508,8 +508,9 @@ public static class Scenes
 		hedges.tileOffset = new Vector3(4.0f, 0.0f, 0.0f);
 	}
 
-	/// <summary>Level 2: two grids touching edge to edge and a Score goal; a roll across the seam makes
-	/// the line.</summary>
+	/// <summary>Level 2: two grids touching edge to edge and a Score goal; left 2,0 rolled front makes a
+	/// four across the seam and a stripe, which the right grid's cubes then line up with and set off.
+	/// Rolled left instead, it matches three and a new cube drops.</summary>
 	static void Level2()
 	{
 		WorldScript world = World(EGameRequirement.Score);
@@ -517,9 +518,12 @@ public static class Scenes
 		world.tutorial = WorldScript.ETutorial.Score;
 		GridScript left = Grid("Grid Left", Vector3.zero, 3, 3);
 		GridScript right = Grid("Grid Right", new Vector3(3.0f, 0.0f, 0.0f), 3, 3);
+		Cube(left, 2, 0, ECellPrimaryColour.Blue);
+		Cube(left, 0, 1, ECellPrimaryColour.Blue);
 		Cube(left, 1, 1, ECellPrimaryColour.Blue);
-		Cube(left, 2, 1, ECellPrimaryColour.Blue);
-		Cube(right, 1, 1, ECellPrimaryColour.Blue);
+		Cube(right, 0, 1, ECellPrimaryColour.Blue);
+		Cube(right, 1, 0, ECellPrimaryColour.Blue);
+		Cube(right, 2, 1, ECellPrimaryColour.Blue);
 	}
 
 	/// <summary>Level 3: two grids 1.41 apart in height, joined through remote cells, and a Time goal,

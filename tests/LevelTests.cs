@@ -21,18 +21,6 @@ public class LevelTests : LevelTest
 	}
 
 	[Fact]
-	public void ThreeInALineAreDestroyedAndScoredAndOneCubeDrops()
-	{
-		Level(1);
-		Arrange(Grid(), "RR.R", "....", "....", "B...");
-		Swipe(Grid(), 3, 0, ESide.Left);
-		Assert.Equal(30, WorldScript.instance.totalScore);
-		Assert.Equal(2, Grid().GetNumberOfCubesInConnectedGrids());
-		Assert.Equal(2, GameControllerScript.instance.cubePool.NumberInUse());
-		Assert.Equal(EColour.Blue, CubeAt(Grid(), 0, 3).GetColourForSideWorldSpace(ECubeSide.PlusY));
-	}
-
-	[Fact]
 	public void AStartingLineIsMatchedScoredAndRefilled()
 	{
 		Level(1);
@@ -126,18 +114,36 @@ public class LevelTests : LevelTest
 	}
 
 	[Fact]
-	public void GridsTouchingEdgeToEdgeLetCubesRollAndMatchAcross()
+	public void OnLevel2AFourAcrossTheSeamLeavesAStripeThatTheLastMatchSetsOffToWin()
 	{
-		Level(2);
-		CubeScript cube = CubeAt(Grid(0), 2, 1);
-		Swipe(Grid(0), 2, 1, ESide.Right);
-		Assert.Same(Grid(1), cube.grid);
-		Assert.Same(cube, CubeAt(Grid(1), 0, 1));
-		Assert.Equal(1, Grid(0).numberOfMoves);
+		WorldScript world = Level(2);
+		GridScript left = Grid(0), right = Grid(1);
+		Swipe(left, 2, 0, ESide.Front);
+		Assert.Equal(ECubeType.StripeSpecial, CubeAt(left, 2, 1).type);
+		Assert.Equal(40, world.totalScore);
+		Assert.Equal(3, left.GetNumberOfCubesInConnectedGrids());
 
-		Swipe(Grid(0), 1, 1, ESide.Right);
-		Assert.Equal(30, WorldScript.instance.totalScore);
-		Assert.True(WorldScript.instance.LevelSuccess());
+		Swipe(right, 1, 0, ESide.Left);
+		Swipe(right, 0, 0, ESide.Front);
+		Swipe(right, 2, 1, ESide.Left);
+		Frames(60);
+		Assert.Contains("stripe explode", output.ToString());
+		Assert.Equal(70, world.totalScore);
+		Assert.Equal(4, world.totalNumberOfMoves);
+		Assert.Equal("Level Completed!", GameControllerScript.instance.levelEndPanelScript.titleText.text);
+	}
+
+	[Fact]
+	public void OnLevel2AThreeThatLeavesCubesIsScoredAndOneNewCubeDropsOntoTheLeftGrid()
+	{
+		WorldScript world = Level(2);
+		GridScript left = Grid(0);
+		Swipe(left, 2, 0, ESide.Left);
+		Assert.Equal(30, world.totalScore);
+		Assert.Single(left.cubes);
+		Assert.Equal(4, left.GetNumberOfCubesInConnectedGrids());
+		Assert.Equal(4, GameControllerScript.instance.cubePool.NumberInUse());
+		Assert.Equal(WorldScript.EState.Normal, world.state);
 	}
 
 	[Fact]
