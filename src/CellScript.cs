@@ -200,15 +200,12 @@ public class CellScript : MonoBehaviour
 							front = true;
 						}
 		
-						// Fully surrounded ice keeps the surface hidden and only adjusts the
-						// texture while the surface happens to be shown.
+						// Fully surrounded ice hides the surface and trims the texture on every side.
 						if (left && right && front && back)
 						{
-							if (surfaceRenderer.enabled == true)
-							{
-								decalRenderer.material.SetTextureScale ("_MainTex", new Vector2 (0.74f, 0.74f));
-								decalRenderer.material.SetTextureOffset ("_MainTex", new Vector2 (0.13f, 0.13f));
-							}
+							surfaceRenderer.enabled = false;
+							decalRenderer.material.SetTextureScale ("_MainTex", new Vector2 (0.74f, 0.74f));
+							decalRenderer.material.SetTextureOffset ("_MainTex", new Vector2 (0.13f, 0.13f));
 						}
 						else
 						{
@@ -336,8 +333,7 @@ public class CellScript : MonoBehaviour
 	
 	public bool IsWaitingToPlaySpecialEffect()
 	{
-		// True also after the effect has played, since the countdown rarely lands exactly on zero.
-		return delayToEffect != 0.0f;
+		return delayToEffect > 0.0f;
 	}
 	
 	public void DisplayScore(int value)

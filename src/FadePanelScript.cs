@@ -13,9 +13,10 @@ public class FadePanelScript : MonoBehaviour {
         myPanel = GetComponent<UIPanel>();
     }
 
-    // Use this for initialization
+    // Starts Off unless a state was asked for before the first frame, as when the panel starts
+    // inactive and SetState activates it.
     void Start () {
-        SetState(EState.Off);
+        if (state == EState.Off) SetState(EState.Off);
     }
 	
 	// Update is called once per frame

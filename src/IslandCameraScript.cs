@@ -62,8 +62,8 @@ public class IslandCameraScript:MonoBehaviour
 				Vector3 delta = ((target.transform.position + offset) - transform.position) * (lerpFactor * Time.deltaTime);
 				delta = Vector3.ClampMagnitude(delta, maxTrackSpeed);
 				// Keeps trackPos current so a later move off the target carries on from here.
-				trackPos = transform.position + delta;
-				transform.position = trackPos;
+				trackPos = transform.position + delta - offset;
+				transform.position = trackPos + offset;
 				transform.rotation = originalRotation;
 			}
 		}
@@ -104,7 +104,8 @@ public class IslandCameraScript:MonoBehaviour
 
 		if(target != null && snap)
 		{
-			transform.position = trackPos = target.transform.position + offset;
+			trackPos = target.transform.position;
+			transform.position = trackPos + offset;
 		}
 	}
 

@@ -146,6 +146,8 @@ public class OptionsPanelScript : MonoBehaviour
 				if( bar.GetState() != UIBarSliderScript.EState.Offscreen )
 					bar.SetState( UIBarSliderScript.EState.Offscreen );
 			}
+			// Deactivating ends a pending Twitter launch, so its flag is cleared with it.
+			launchingTwitter = false;
 			gameObject.SetActive(false);
 			break;
 		case EState.Closing:

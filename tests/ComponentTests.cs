@@ -100,6 +100,21 @@ public class ComponentTests : EngineTest
 	}
 
 	[Fact]
+	public void TheMapCameraStaysOverWhereItsTargetWasOnceTheTargetIsCleared()
+	{
+		IslandCameraScript camera = Make<IslandCameraScript>("Map Camera", c => { c.gameObject.AddComponent<Camera>(); c.transform.position = new Vector3(0, 10, -10); });
+		GameObject player = new GameObject("Player");
+		player.transform.position = new Vector3(2, 0, 0);
+		camera.SetTarget(player, true);
+		Frames(1);
+		player.transform.position = new Vector3(3, 0, 0);
+		Frames(120);
+		camera.SetTarget(null);
+		Frames(120);
+		Assert.True(Vector3.Distance(new Vector3(3, 10, -10), camera.transform.position) < 0.01f);
+	}
+
+	[Fact]
 	public void RandomPositionKeepsTheOffsetWithinItsRange()
 	{
 		bool anyMoved = false;

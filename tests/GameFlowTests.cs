@@ -181,7 +181,7 @@ public class GameFlowTests : LevelTest
 	}
 
 	[Fact]
-	public void TwitterOpensTheAppLinkThenTheWebAddressAndAnswersAgainWhilePaused()
+	public void TwitterOpensTheAppLinkThenTheWebAddressAndAnswersAgainWhilePausedOrAfterAClose()
 	{
 		PauseInLevel1();
 		Run("press OptionsPanelScript.OnTwitterButton", "frames 61", "press OptionsPanelScript.OnTwitterButton");
@@ -189,6 +189,13 @@ public class GameFlowTests : LevelTest
 		int web = printed.IndexOf("[url] https://www.twitter.com/");
 		Assert.InRange(printed.IndexOf("[url] twitter:///"), 0, web);
 		Assert.True(printed.LastIndexOf("[url] twitter:///") > web);
+
+		// Closed within the second of a press, the options answer Twitter again when reopened.
+		Run("frames 61", "press OptionsPanelScript.OnTwitterButton", "press OptionsPanelScript.OnOptionsButton", "frames 120",
+			"press IngamePanelScript.OnPausePress", "frames 60");
+		output.GetStringBuilder().Clear();
+		Run("press OptionsPanelScript.OnTwitterButton");
+		Assert.Contains("[url] twitter:///", output.ToString());
 	}
 
 	[Fact]

@@ -128,6 +128,8 @@ public class LevelTests : LevelTest
 		Swipe(right, 2, 1, ESide.Left);
 		Frames(60);
 		Assert.Contains("stripe explode", output.ToString());
+		foreach (GridScript grid in world.GetGrids())
+			Assert.DoesNotContain(grid.GetComponentsInChildren<CellScript>(), cell => cell.IsWaitingToPlaySpecialEffect());
 		Assert.Equal(70, world.totalScore);
 		Assert.Equal(4, world.totalNumberOfMoves);
 		Assert.Equal("Level Completed!", GameControllerScript.instance.levelEndPanelScript.titleText.text);

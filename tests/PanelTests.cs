@@ -71,6 +71,13 @@ public class PanelTests : EngineTest
 		Assert.Equal(FadePanelScript.EState.Off, fade.state);
 		Assert.Equal(0.0f, panel.alpha);
 		Assert.False(fade.gameObject.activeSelf);
+
+		// A panel that starts inactive fades on from its first SetState.
+		FadePanelScript inactive = Make<FadePanelScript>("Inactive Fade", f => { f.gameObject.AddComponent<UIPanel>(); f.gameObject.SetActive(false); });
+		inactive.SetState(FadePanelScript.EState.FadeOn);
+		Frames(30);
+		Assert.Equal(FadePanelScript.EState.FadeOn, inactive.state);
+		Assert.InRange(inactive.GetComponent<UIPanel>().alpha, 0.45f, 0.55f);
 	}
 
 	[Fact]
