@@ -183,7 +183,10 @@ public class CharacterWorldScript : MonoBehaviour
 					SFXControllerScript.instance.PlaySound( ESound.Click, 1.0f );
 					// levelIndex is local to the island, so the island's firstLevel is added to
 					// get the global level number.
-					GameControllerScript.instance.MapRequestLevel( cube.levelIndex + cube.islandScript.firstLevel );
+					if ( GameControllerScript.instance != null )
+					{
+						GameControllerScript.instance.MapRequestLevel( cube.levelIndex + cube.islandScript.firstLevel );
+					}
 				}
 			}
 			

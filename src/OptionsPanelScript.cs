@@ -264,6 +264,9 @@ public class OptionsPanelScript : MonoBehaviour
 
 	public void OnGooglePlayButton()
 	{
+		if (state != EState.Open)
+						return;
+
 		if (ScoreControllerScript.instance.authenticated) {
 			// Signing out asks for confirmation first. Signing in starts at once.
 			AlertPanelScript.instance.Alert("Google Play", "Are you sure you want to sign out of Google Play, your progress, scores and achievements will not be saved", OnSignOutConfirm, OnSignOutCancel);

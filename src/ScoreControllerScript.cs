@@ -262,8 +262,10 @@ public class ScoreControllerScript : MonoBehaviour {
 		// Cache will be saved on next cloud save
 		SaveDataScript.instance.Save();
 
-		// Update net
-		UpdateAchievements ();
+		// Update net, only while signed in; sign-in sends the queue
+		if (authenticated) {
+			UpdateAchievements ();
+		}
 	}
 
 	public void LoadScores() {

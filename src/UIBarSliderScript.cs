@@ -51,7 +51,8 @@ public class UIBarSliderScript : MonoBehaviour
 		// Forces the parent's anchors to resolve first, so the size read by UpdateSize is current
 		// on the first enabled frame.
 		UIWidget widget = transform.parent.GetComponentInParent<UIWidget>();
-		widget.UpdateAnchors();
+		if(widget != null)
+			widget.UpdateAnchors();
 		UpdateSize();
 		UpdateState();
 	}
