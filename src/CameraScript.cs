@@ -86,17 +86,17 @@ public class CameraScript : MonoBehaviour
 	{
 		// Rounds down to a quarter turn, then up one step when the last drag went positive.
 		// Example: rotation 100 dragging positive snaps to 180, negative to 90.
-		float y = Mathf.Floor (rotation / 90f);
+		float steps = Mathf.Floor (rotation / 90f);
 		if (lastRotationDirection == true)
 		{
-			y += 1f;
+			steps += 1f;
 			// A target of 360 is kept (it is the same view as 0); only values above 4 steps wrap.
-			if (y > 4f)
+			if (steps > 4f)
 			{
-				y -= 4f;
+				steps -= 4f;
 			}
 		}
-		target = y * 90f;
+		target = steps * 90f;
 	}
 
 	private void SetCameraOrientation(ECameraOrientation newOrientation)

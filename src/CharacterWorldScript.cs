@@ -248,15 +248,15 @@ public class CharacterWorldScript : MonoBehaviour
 				MapPlayerScript.instance.gameObject.SetActive( true );
 				IslandCameraScript.instance.SetTarget( MapPlayerScript.instance.gameObject, false );
 				
-				foreach ( CharacterIslandScript iland in islands )
+				foreach ( CharacterIslandScript island in islands )
 				{
-					if ( SaveDataScript.instance.IsWorldUnlocked( iland.worldNumber ) )
+					if ( SaveDataScript.instance.IsWorldUnlocked( island.worldNumber ) )
 					{
-						iland.SetState( CharacterIslandScript.EState.Normal );
+						island.SetState( CharacterIslandScript.EState.Normal );
 					}
 					else
 					{
-						iland.SetState( CharacterIslandScript.EState.Inactive );
+						island.SetState( CharacterIslandScript.EState.Inactive );
 					}
 				}
 				
@@ -265,9 +265,9 @@ public class CharacterWorldScript : MonoBehaviour
 			case EState.GameIntro:
 			{
 				hasPlayedIntro = true;
-				foreach ( CharacterIslandScript iland in islands )
+				foreach ( CharacterIslandScript island in islands )
 				{
-					iland.SetState( CharacterIslandScript.EState.Inactive );
+					island.SetState( CharacterIslandScript.EState.Inactive );
 				}
 				MapPlayerScript.instance.gameObject.SetActive( false );
 				
@@ -282,24 +282,24 @@ public class CharacterWorldScript : MonoBehaviour
 				
 				MapPlayerScript.instance.gameObject.SetActive( true );
 				
-				foreach ( CharacterIslandScript iland in islands )
+				foreach ( CharacterIslandScript island in islands )
 				{
-					if ( iland == currentIsland )
+					if ( island == currentIsland )
 					{
 						// Aims the camera midway between the island character and the player, e.g.
 						// characters at x=0 and x=10 give x=5.
-						Vector3 cameraPos = (iland.character.transform.position + MapPlayerScript.instance.transform.position) * 0.5f;
+						Vector3 cameraPos = (island.character.transform.position + MapPlayerScript.instance.transform.position) * 0.5f;
 						IslandCameraScript.instance.SetTargetPos( cameraPos );
 					
-						iland.presentLevel = lastLevelPlayed;
-						iland.SetState( CharacterIslandScript.EState.StartPresent );
+						island.presentLevel = lastLevelPlayed;
+						island.SetState( CharacterIslandScript.EState.StartPresent );
 						
 						// Clear it so when we exit the game its not seen again.
 						SaveDataScript.instance.SetLevelToPresent( 0 );
 					}
 					else
 					{
-						iland.SetState( CharacterIslandScript.EState.Inactive );
+						island.SetState( CharacterIslandScript.EState.Inactive );
 					}
 				}
 				

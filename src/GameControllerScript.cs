@@ -237,7 +237,7 @@ public class GameControllerScript : MonoBehaviour {
             bool[] achievements = world.GetAchievements();
             int numberOfStarsObtained = 0;
             // Stars are the count of true achievements; {true,false,true} gives 2.
-            foreach (bool i in achievements) if (i) numberOfStarsObtained++;
+            foreach (bool achieved in achievements) if (achieved) numberOfStarsObtained++;
 
             //Mark the game as won once so we can always open at least the first level
             if (numberOfStarsObtained > 0) SaveDataScript.instance.SetStartupLevel(0);

@@ -115,7 +115,7 @@ public class IngamePanelScript : PanelScript
 
 	private void UpdateIconColours()
 	{
-		Color debugWarningValue;
+		Color warningColour;
 
 		// During the first flashTargetTime seconds the active requirement's icon flashes, and the
 		// warning state is reset for the level.
@@ -133,7 +133,7 @@ public class IngamePanelScript : PanelScript
 		}
 		else
 		{
-			debugWarningValue = Color.green;
+			warningColour = Color.green;
 
 			if(hasWarnedPlayer == false)
 			{
@@ -142,7 +142,7 @@ public class IngamePanelScript : PanelScript
 				if((WorldScript.instance.gameRequirement == EGameRequirement.Time && (WorldScript.instance.levelTimer + timeWarningValue) > WorldScript.instance.maximumTime) ||
 					(WorldScript.instance.gameRequirement == EGameRequirement.Moves && (WorldScript.instance.totalNumberOfMoves + movesWarningValue) > WorldScript.instance.maxNumberOfMoves))
 				{
-					debugWarningValue = (Mathf.Repeat(WorldScript.instance.levelTimer, 0.5f) > 0.25f)?Color.red:Color.green;
+					warningColour = (Mathf.Repeat(WorldScript.instance.levelTimer, 0.5f) > 0.25f)?Color.red:Color.green;
 					warningTime += Time.deltaTime;
 					if(warningTime > flashTargetTime)
 					{
@@ -157,7 +157,7 @@ public class IngamePanelScript : PanelScript
 						timeTillNextScoreWarning -= Time.deltaTime;
 						if(timeTillNextScoreWarning < 0.0f)
 						{
-							debugWarningValue = (Mathf.Repeat(WorldScript.instance.levelTimer, 0.5f) > 0.25f)?Color.red:Color.green;
+							warningColour = (Mathf.Repeat(WorldScript.instance.levelTimer, 0.5f) > 0.25f)?Color.red:Color.green;
 
 						}
 					}
@@ -168,9 +168,9 @@ public class IngamePanelScript : PanelScript
 				}
 			}
 
-			moves.color = movesIcon.color = (WorldScript.instance.gameRequirement == EGameRequirement.Moves)?debugWarningValue:Color.white;
-			score.color = scoreIcon.color = (WorldScript.instance.gameRequirement == EGameRequirement.Score)?debugWarningValue:Color.white;
-			time.color = timeIcon.color = (WorldScript.instance.gameRequirement == EGameRequirement.Time)?debugWarningValue:Color.white;
+			moves.color = movesIcon.color = (WorldScript.instance.gameRequirement == EGameRequirement.Moves)?warningColour:Color.white;
+			score.color = scoreIcon.color = (WorldScript.instance.gameRequirement == EGameRequirement.Score)?warningColour:Color.white;
+			time.color = timeIcon.color = (WorldScript.instance.gameRequirement == EGameRequirement.Time)?warningColour:Color.white;
 		}
 
 		// The tutorial stays up only in the opening seconds and until the first click; otherwise

@@ -34,9 +34,9 @@ public class MapScreenPanelScript : PanelScript
 	{
 		// Each level can give up to three, so the total is three times the level count. For
 		// example, 20 levels with 37 collected shows "37/60".
-		int numLevels = SaveDataScript.instance.GetNumberOfLevels () * 3;
+		int maxRating = SaveDataScript.instance.GetNumberOfLevels () * 3;
 		int numCollected = SaveDataScript.instance.GetIQubeRating ();
-		scoreText = numCollected.ToString () + "/" + numLevels;
+		scoreText = numCollected.ToString () + "/" + maxRating;
 		iQubeScore.text = scoreText;
 		iQubeScoreMap.text = scoreText;
 

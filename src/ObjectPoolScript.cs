@@ -11,12 +11,12 @@ public class ObjectPoolScript : MonoBehaviour
 	private GameObject[] pool;
 	private bool[] inUse;
 	private bool hasCreatedPool;
-	private List<GameObject> allActiveCubes;
+	private List<GameObject> allActiveObjects;
 	
 	void Awake() {
 				// Built in Awake, before Start fills the pool, with capacity size so adds never
 				// reallocate.
-				allActiveCubes = new List<GameObject> (size);
+				allActiveObjects = new List<GameObject> (size);
 		}
 
 	void Start()
@@ -50,7 +50,7 @@ public class ObjectPoolScript : MonoBehaviour
 			if(!inUse[i]) {
 				inUse[i] = true;
 				pool[i].SetActive(true);
-				allActiveCubes.Add(pool[i]);
+				allActiveObjects.Add(pool[i]);
 				return pool[i];
 			}
 		}
@@ -67,7 +67,7 @@ public class ObjectPoolScript : MonoBehaviour
 				pool[i].SetActive(false);
 				// Reparenting undoes any move made while the object was out.
 				pool[i].transform.parent = transform;
-				allActiveCubes.Remove(pool[i]);
+				allActiveObjects.Remove(pool[i]);
 				return;
 			}
 		}
@@ -84,7 +84,7 @@ public class ObjectPoolScript : MonoBehaviour
 			if(pool[i] != null) {
 				pool[i].SetActive(false);
 				pool[i].transform.parent = transform;
-				allActiveCubes.Remove(pool[i]);
+				allActiveObjects.Remove(pool[i]);
 			}
 		}
 	}
@@ -108,6 +108,6 @@ public class ObjectPoolScript : MonoBehaviour
 	public List<GameObject> GetAllActiveObjectsList()
 	{
 		// This is the live list, not a copy. GetAllActiveObjects returns a snapshot array.
-		return allActiveCubes;
+		return allActiveObjects;
 	}
 }

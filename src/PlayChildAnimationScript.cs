@@ -26,17 +26,16 @@ public class PlayChildAnimationScript : MonoBehaviour {
 	void Update () {
 		if (playing) {
 			Animator[] animators = GetComponentsInChildren<Animator>();
-			bool isPlaying = true;
+			bool finished = true;
 			for (int i = 0; i < animators.Length; i++){
 				AnimatorStateInfo stateInfo = animators[i].GetCurrentAnimatorStateInfo(0);
 				// Playback counts as finished only when no child animator is in a transition and
-				// none is still in the named state before normalizedTime 1. The variable name
-				// reads inverted.
+				// none is still in the named state before normalizedTime 1.
 				if (animators[i].IsInTransition(0) || (stateInfo.IsName (playingAnimState) && stateInfo.normalizedTime<1)){
-					isPlaying = false;
+					finished = false;
 				}
 			}
-			if (isPlaying) {
+			if (finished) {
 				if (hideWhenNotPlaying) {
 					Visible(false);
 				}

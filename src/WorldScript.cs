@@ -795,8 +795,8 @@ public class WorldScript : MonoBehaviour
 		foreach(CellScript cell in match)
 		{
 			//Calculate destruction delay from hit origin based on column
-			float invinessDelay = (Mathf.Abs(cell.gridX - explosionOrigin.gridX) + Mathf.Abs(cell.gridY - explosionOrigin.gridY)) * explosionDelayMult;
-			cell.grid.MatchCube(cell.cube, invinessDelay);
+			float destructionDelay = (Mathf.Abs(cell.gridX - explosionOrigin.gridX) + Mathf.Abs(cell.gridY - explosionOrigin.gridY)) * explosionDelayMult;
+			cell.grid.MatchCube(cell.cube, destructionDelay);
 			successfulMatch = true;
 		}
 
@@ -983,16 +983,16 @@ public class WorldScript : MonoBehaviour
 		CellScript[] cellsA = gridA.GetCellsAlongSide(sideA);
 		CellScript[] cellsB = gridB.GetCellsAlongSide(sideB);
 		
-		foreach(CellScript cellC in cellsA)
+		foreach(CellScript cellA in cellsA)
 		{
-			foreach(CellScript cellD in cellsB)
+			foreach(CellScript cellB in cellsB)
 			{
 				// Cells count as neighbours across grids when they lie within about 1.05 units, a
 				// squared distance of 1.1.
-				if(Vector3.SqrMagnitude(cellD.transform.position - cellC.transform.position) < 1.1f)
+				if(Vector3.SqrMagnitude(cellB.transform.position - cellA.transform.position) < 1.1f)
 				{
-					cellC.otherGridCell[(int)sideA] = cellD;
-					cellD.otherGridCell[(int)sideB] = cellC;
+					cellA.otherGridCell[(int)sideA] = cellB;
+					cellB.otherGridCell[(int)sideB] = cellA;
 					touchingGrids = true;
 				}
 			}
