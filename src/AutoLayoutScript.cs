@@ -52,7 +52,6 @@ public class AutoLayoutScript : MonoBehaviour
 			if (o.activeSelf == true)
 				count++;
 		}
-		int count2 = count - 1;
 		if (count == 0)
 			return;
 
@@ -62,7 +61,7 @@ public class AutoLayoutScript : MonoBehaviour
 		// Calculate gap required
 		// =============================================
 		// |visible1||gap||visible2||gap||visible3||gap||
-		float gap = spacing * count2;
+		float gap = spacing * (count - 1);
 		
 		// Calculate minX required 
 		float minX = center - gap * 0.5f;

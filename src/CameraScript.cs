@@ -144,10 +144,9 @@ public class CameraScript : MonoBehaviour
 		
 	private void LateUpdate()
 	{
-		Vector3 rotated = originalPosition;
 		// Orbits the starting offset about world up by the current angle and follows the averaged
 		// grid centre.
-		transform.position = MathsExtentionScript.RotateAround (rotated, Vector3.up, rotation) + focalPoint;
+		transform.position = MathsExtentionScript.RotateAround (originalPosition, Vector3.up, rotation) + focalPoint;
 		transform.rotation = Quaternion.LookRotation (focalPoint - transform.position);
 	}
 

@@ -203,13 +203,12 @@ public class CharacterWorldScript : MonoBehaviour
 		}
 		if ( Input.GetMouseButton( 0 ) )
 		{
-			Vector3 mousePosFlat = thisMousePosition;
-			mouseDrag = (mousePosFlat - lastMousePosition);
+			mouseDrag = (thisMousePosition - lastMousePosition);
 			// While a cube is held the anchor stays put, so mouseDrag grows with total movement
 			// and can exceed minMoveForPan.
 			if ( pressedDownOnCube == null )
 			{
-				lastMousePosition = mousePosFlat;
+				lastMousePosition = thisMousePosition;
 			}
 		}
 		if ( pressedDownOnCube != null && mouseDrag.magnitude > minMoveForPan )

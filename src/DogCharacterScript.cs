@@ -5,9 +5,8 @@ public class DogCharacterScript : MonoBehaviour {
 	}
 	
 	void Update () {
-		Animator thisAnimator = GetComponent<Animator>();
 		// Re-checked every frame, against the main camera only.
-		thisAnimator.SetBool("IsVisible", transform.GetComponent<Renderer>().IsVisibleFrom(Camera.main));
+		GetComponent<Animator>().SetBool("IsVisible", transform.GetComponent<Renderer>().IsVisibleFrom(Camera.main));
 	}
 
 	void Bark() {

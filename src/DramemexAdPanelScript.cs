@@ -12,43 +12,43 @@ public class DramemexAdPanelScript : MonoBehaviour
 
 	public UI2DSprite adSprite;
 
-	private DramemexAdPanelScript.EState state;
+	private EState state;
 
 	private UIPanel panel;
 
 	private void Awake()
 	{
-		this.panel = base.GetComponent<UIPanel>();
+		this.panel = GetComponent<UIPanel>();
 	}
 
 	private void Start()
 	{
-		this.state = DramemexAdPanelScript.EState.Closed;
+		this.state = EState.Closed;
 	}
 
 	private void Update()
 	{
 		switch (this.state)
 		{
-		case DramemexAdPanelScript.EState.Opening:
+		case EState.Opening:
 			// Alpha rises one unit per second, so the fade-in lasts about one second whatever the
 			// frame rate.
 			this.panel.alpha += Time.deltaTime;
 			if (this.panel.alpha >= 1f)
 			{
 				this.panel.alpha = 1f;
-				this.state = DramemexAdPanelScript.EState.Open;
+				this.state = EState.Open;
 			}
 			break;
-		case DramemexAdPanelScript.EState.Closing:
+		case EState.Closing:
 			this.panel.alpha -= Time.deltaTime;
 			if (this.panel.alpha <= 0f)
 			{
 				this.panel.alpha = 0f;
-				this.state = DramemexAdPanelScript.EState.Closed;
+				this.state = EState.Closed;
 				// Deactivating stops Update, so Closed does nothing until ShowAd reactivates the
 				// object.
-				base.gameObject.SetActive(false);
+				gameObject.SetActive(false);
 			}
 			break;
 		}
@@ -56,16 +56,16 @@ public class DramemexAdPanelScript : MonoBehaviour
 
 	public void ShowAd()
 	{
-		this.state = DramemexAdPanelScript.EState.Opening;
+		this.state = EState.Opening;
 		// Resetting alpha restarts the fade from transparent, even if a close was in progress.
 		this.panel.alpha = 0f;
-		base.gameObject.SetActive(true);
+		gameObject.SetActive(true);
 	}
 
 	public void PressedCancel()
 	{
 		SFXControllerScript.instance.PlaySound(ESound.Click, 1f, false, false);
-		this.state = DramemexAdPanelScript.EState.Closing;
+		this.state = EState.Closing;
 	}
 
 	public void PressedViewAd()
@@ -73,6 +73,6 @@ public class DramemexAdPanelScript : MonoBehaviour
 		SFXControllerScript.instance.PlaySound(ESound.Click, 1f, false, false);
 		Application.OpenURL("http://itunes.apple.com/app/id" + SaveDataScript.iOSFruitShakeAppID);
 		FlurryControllerScript.instance.LogEvent("FruitShakeLink");
-		this.state = DramemexAdPanelScript.EState.Closing;
+		this.state = EState.Closing;
 	}
 }

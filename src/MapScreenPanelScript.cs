@@ -73,7 +73,7 @@ public class MapScreenPanelScript : PanelScript
 				Vector3 normalised = screenPos - offset;
 				// Pixels to UIRoot units. For example, an activeHeight of 720 on a 1440-pixel-high
 				// screen gives 0.5.
-				float unitScreenSize = (float)handRoot.GetComponentInParent<UIRoot>().activeHeight / (float)Screen.height;
+				float unitScreenSize = (float)handRoot.GetComponentInParent<UIRoot>().activeHeight / Screen.height;
 				normalised *= unitScreenSize;
 				handRoot.transform.localPosition = normalised + tipHandOffset;
 			}
@@ -135,7 +135,7 @@ public class MapScreenPanelScript : PanelScript
 	public void OnShareButton()
 	{
 		SFXControllerScript.instance.PlaySound (ESound.Click, 1.0f, false, false);
-		Prime31 . PlayGameServices.showShareDialog( "I scored an IQube rating of " + scoreText + " in Cubious, find out yours!", "market://details?id=com.dramemexltd.cubious");
+		Prime31.PlayGameServices.showShareDialog( "I scored an IQube rating of " + scoreText + " in Cubious, find out yours!", "market://details?id=com.dramemexltd.cubious");
 	}
 
 	public void OnLeaderboardButton()

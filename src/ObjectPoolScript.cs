@@ -34,7 +34,7 @@ public class ObjectPoolScript : MonoBehaviour
 		inUse = new bool[size];
 
 		for (int i = 0; i < size; ++i) {
-			pool[i] = Instantiate(objectPrefab) as GameObject;
+			pool[i] = Instantiate(objectPrefab);
 			pool[i].transform.parent = transform;
 			pool[i].SetActive(false);
 		}

@@ -12,7 +12,7 @@ public class ReplicateAndFlattenObjectScript : MonoBehaviour {
 	/// they survive it as flat hidden children.
 	/// </summary>
 	void Awake () {
-		newObject = (GameObject)Instantiate (objectToReplicate);
+		newObject = Instantiate (objectToReplicate);
 		newObject.transform.parent = transform;
 		Renderer[] children = newObject.GetComponentsInChildren<Renderer> (true);
 		foreach (Renderer r in children){

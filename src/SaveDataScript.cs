@@ -275,8 +275,7 @@ public class SaveDataScript : MonoBehaviour {
 	}
 
 	string GetKeyForLevel(int level) {
-		string key = "StarsForLevel" + level.ToString();
-		return key;
+		return "StarsForLevel" + level.ToString();
 	}
 
 	/// <summary>
@@ -324,8 +323,7 @@ public class SaveDataScript : MonoBehaviour {
 	}
 	
 	string GetKeyForWorldUnlock(int world) {
-		string key = "WorldUnlocked" + world.ToString();
-		return key;
+		return "WorldUnlocked" + world.ToString();
 	}
 	
 	public bool IsWorldUnlocked(int world) {
@@ -400,8 +398,7 @@ public class SaveDataScript : MonoBehaviour {
 	}
 	
 	public int GetLastLevelLoaded() {
-		int lastLoaded = PlayerPrefs.GetInt("LastLevelLoaded", 1);
-		return lastLoaded;
+		return PlayerPrefs.GetInt("LastLevelLoaded", 1);
 	}
 	
 	public void SetStartupLevel(int number) {
@@ -410,9 +407,7 @@ public class SaveDataScript : MonoBehaviour {
 	}
 	
 	public int GetStartupLevel() {
-		int level = PlayerPrefs.GetInt ("StartupLevel", 0);
-		
-		return level;
+		return PlayerPrefs.GetInt ("StartupLevel", 0);
 	}
 	
 	public void SetHasSeenIntro(bool value) {

@@ -57,8 +57,7 @@ public class TileObjectScript : MonoBehaviour {
 		// Iterating backwards keeps RemoveAt from skipping entries.
 		for (int i = this.tiledObjects.Count - 1; i >= 0; i--) {
 
-			GameObject go = this.tiledObjects[i];
-			this.objectPool.ReleaseObject(go);
+			this.objectPool.ReleaseObject(this.tiledObjects[i]);
 			this.tiledObjects.RemoveAt(i);
 		}
 
